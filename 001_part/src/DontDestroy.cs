@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public class DontDestroy : MonoBehaviour
+{
+    public virtual void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}

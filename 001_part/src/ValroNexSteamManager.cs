@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Empty component. It adds nothing beyond MonoBehaviour.
+/// </summary>
+public class ValroNexSteamManager : MonoBehaviour {
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+using Sony.NP;
+using Sony.NP.Ranking;
+using Sony.NP.Ranking.Types;
+using UnityEngine.SceneManagement;
+using LanleLia.Save;
+using LanleLia.Utility;
+
+namespace LanleLia.Online.Ranking
+{
+	public class RankingManager : MonoBehaviour
+	{
+		protected void Start()
+		{
+		}
+		
+		protected void Update()
+		{
+		}
+	}
+}
