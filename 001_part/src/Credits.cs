@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FMOD.Studio;
 using FMODUnity;
 using LanleLia.Controller;
-using LanleLia.Menu;
 using LanleLia.Online.Trophy;
 using LanleLia.Save;
 using LanleLia.Text;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using TMPro;
 using LanleLia.Save;
-using LanleLia.Help;
 using System;
 using LanleLia.Text;
 using UnityEngine.Events;

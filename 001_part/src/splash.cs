@@ -5,9 +5,7 @@ using TMPro;
 using System;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using AdvancedInputFieldPlugin;
 using UnityEngine.EventSystems;
-using Spine.Unity;
 using LanleLia;
 
 [Serializable]

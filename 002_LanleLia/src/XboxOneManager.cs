@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using LanleLia.Controller;
 using LanleLia;
-using SonyNP;
 
 /// <summary>
 /// Holds the sign-in status values and the Inspector references for each status screen's canvas and

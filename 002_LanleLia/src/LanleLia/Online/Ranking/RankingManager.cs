@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using Sony.NP;
-using Sony.NP.Ranking;
-using Sony.NP.Ranking.Types;
 using UnityEngine.SceneManagement;
 using LanleLia.Save;
 using LanleLia.Utility;

@@ -1,0 +1,71 @@
+// The start: a console program that plays the engine's part. It registers a builder for each scene,
+// loads the first one, ticks frames as fast as the machine allows and feeds the scripted input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace Example
+{
+	public static class Program
+	{
+		const string Usage =
+@"usage: example [--scene NAME] [--seconds N] [--debug] [--save DIR] [--script FILE] [--do ""@T EVENT""]...
+  --scene    scene to start in (default SPLASH)
+  --seconds  game seconds to run (default 60); the run also ends on Application.Quit
+  --debug    a debug build (Debug.isDebugBuild)
+  --save     folder for saves (Application.persistentDataPath; default $GAME_SAVE_DIR or ./save)
+  --script   a file of timed events, one per line; --do adds one event
+events (T in game seconds, HOLD in seconds, default one tenth):
+  @T key KEYCODE [HOLD]      @T button NAME [HOLD]      @T axis NAME VALUE [HOLD]
+  @T mouse BUTTON [HOLD]     @T mousepos X Y
+  @T pad ACTION [HOLD]       @T padaxis ACTION VALUE [HOLD]   (the virtual gamepad)
+  @T click OBJECT            (a pointer click on the UI object of that name)
+  @T type TEXT               @T gui LABEL               (the immediate-mode GUI)
+  @T look                    (prints the visible UI texts, the selection and the scene)";
+
+		public static int Main(string[] args)
+		{
+			string scene = "SPLASH";
+			float seconds = 60;
+			var script = new Script();
+			for (int i = 0; i < args.Length; i++)
+			{
+				switch (args[i])
+				{
+					case "--scene": scene = args[++i]; break;
+					case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
+					case "--debug": Host.IsDebugBuild = true; break;
+					case "--save": Host.PersistentDataPath = Path.GetFullPath(args[++i]); break;
+					case "--script": script.AddLines(File.ReadAllLines(args[++i])); break;
+					case "--do": script.Add(args[++i]); break;
+					default: Console.Error.WriteLine(Usage); return 2;
+				}
+			}
+			Session.Start(scene);
+			Session.Run(seconds, script);
+			return 0;
+		}
+	}
+
+	/// <summary>Starts the world in a scene and runs it; the tests go through the same calls.</summary>
+	public static class Session
+	{
+		public static void Start(string scene)
+		{
+			Scenes.RegisterAll();
+			Host.LoadScene(scene);
+		}
+
+		public static void Run(float seconds, Script script = null)
+		{
+			float end = Time.time + seconds;
+			while (!Host.QuitRequested && Time.time < end)
+			{
+				script?.Apply(Time.time);
+				Host.Step();
+			}
+		}
+	}
+}
