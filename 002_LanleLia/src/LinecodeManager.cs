@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using System.Linq;
 using SimpleJSON;
+using ValroNex;
 
 /// <summary>
 /// Holds every scene's lines keyed by linecode and picks lines from the current scene by character,
