@@ -7,9 +7,7 @@ using TMPro;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using LanleLia.Input;
 using LanleLia.Text;
-using LanleLia.Sound;
 using LanleLia.Save;
 
 [System.Serializable]
@@ -458,6 +456,40 @@ public partial class Wheelspedia : MonoBehaviour
         // Lerp with unscaled delta time so scrolling still moves while the game is paused with
         // timeScale at zero.
         titleScrollView.normalizedPosition = Vector2.Lerp(titleScrollView.normalizedPosition, new Vector2(0, fixedPos), scrollSpeed * Time.unscaledDeltaTime);
+        }
+
+    /// <summary>
+    /// Fills the Database from StreamingAssets/text/wheelspedia.json: a list of entries, each with
+    /// "topic" (a list), "type" and, per language code, a "title" and a "definition". A language
+    /// an entry lacks takes its English text.
+    /// </summary>
+    public virtual void LoadEntries()
+        {
+        SimpleJSON.JSONNode entries = SimpleJSON.JSON.Parse(ValroNex.ValroNexFile.ReadAllText("wheelspedia.json"));
+        Database = new List<WheelspediaEntry>();
+        for (int i = 0; i < entries.Count; i++)
+            {
+            WheelspediaEntry entry = new WheelspediaEntry();
+            entry.topic = new string[entries[i]["topic"].Count];
+            for (int j = 0; j < entry.topic.Length; j++)
+                {
+                entry.topic[j] = (string)entries[i]["topic"][j];
+                }
+            entry.type = (WheelspediaEntryType)Enum.Parse(typeof(WheelspediaEntryType), (string)entries[i]["type"]);
+            entry.definitions = new WheelspediaDefinition[WheelspediaLang.Length];
+            for (int j = 0; j < WheelspediaLang.Length; j++)
+                {
+                SimpleJSON.JSONNode text = entries[i][WheelspediaLang[j]];
+                if (text == null)
+                    {
+                    text = entries[i]["en"];
+                    }
+                entry.definitions[j] = new WheelspediaDefinition();
+                entry.definitions[j].title = (string)text["title"];
+                entry.definitions[j].definition = (string)text["definition"];
+                }
+            Database.Add(entry);
+            }
         }
 
     /// <summary>

@@ -319,6 +319,88 @@ public partial class car : MonoBehaviour
 		}
 	}
 
+	// Builds the body of selectedCar; the player's car and the menu's display car take the car
+	// chosen in SelectCar. Sets the body, collider, wheels, driving values, collision points,
+	// sounds and colour from the matching CARPROPERTIES.
+	public virtual void CarSetup()
+	{
+		if (carsProperties == null || carsProperties.Length == 0)
+		{
+			return;
+		}
+		bool chosenCar = (!aiCar && !trafficCar) || selectingCar;
+		if (chosenCar && SelectCar.selectedCar >= 0)
+		{
+			selectedCar = (CARS)SelectCar.selectedCar;
+		}
+		thisCarProperties = Array.Find(carsProperties, p => p.carName == selectedCar) ?? carsProperties[0];
+		if (currentCar != null)
+		{
+			currentCar.SetActive(false);
+			Destroy(currentCar);
+		}
+		currentCar = Instantiate(thisCarProperties.carBody);
+		currentCar.transform.SetParent(base.transform, false);
+		carCollider = InCurrentCar(thisCarProperties.carCollider) ?? currentCar.GetComponentInChildren<BoxCollider>(true);
+		thisCarProperties.carBodyRenderer = carCollider != null ? carCollider.GetComponent<Renderer>() : currentCar.GetComponentInChildren<Renderer>(true);
+		frontWheels = Array.FindAll(Array.ConvertAll(thisCarProperties.frontWheels ?? new Transform[0], w => InCurrentCar(w)), w => w != null);
+		topSpeed = thisCarProperties.topSpeed;
+		minSpeed = thisCarProperties.minSpeed;
+		accelTime = thisCarProperties.accelTime;
+		decelTime = thisCarProperties.decelTime;
+		topTurnSpeed = thisCarProperties.topTurnSpeed;
+		grip = thisCarProperties.grip;
+		correction = thisCarProperties.correction;
+		if (collisionPoints == null || collisionPoints.Length < 5)
+		{
+			collisionPoints = new Transform[5];
+			for (int i = 0; i < 5; i++)
+			{
+				collisionPoints[i] = new GameObject("collisionPoint" + i).transform;
+				collisionPoints[i].SetParent(base.transform, false);
+			}
+		}
+		if (carCollider != null)
+		{
+			SetCollisionPoints(carCollider);
+		}
+		int sound = (int)thisCarProperties.carSoundType;
+		SetSoundEvent(startSound, startSoundEvents[sound]);
+		SetSoundEvent(stopSound, stopSoundEvents[sound]);
+		SetSoundEvent(doorSound, doorSoundEvents[sound]);
+		SetSoundEvent(engineSound, engineSoundEvents[sound]);
+		SetSoundEvent(engineTrafficSound, engineNPCSoundEvents[sound]);
+		if (thisCarProperties.carColors != null && thisCarProperties.carColors.Length > 0)
+		{
+			SetColor(chosenCar ? SelectCar.colorIndex : 0);
+		}
+	}
+
+	// The copy in currentCar of a part of the carBody prefab, found by its path under the prefab.
+	private T InCurrentCar<T>(T prefabPart) where T : Component
+	{
+		string path = null;
+		for (Transform t = (prefabPart != null) ? prefabPart.transform : null; t != null; t = t.parent)
+		{
+			if (t == thisCarProperties.carBody.transform)
+			{
+				Transform part = (path == null) ? currentCar.transform : currentCar.transform.Find(path);
+				return (part != null) ? part.GetComponent<T>() : null;
+			}
+			path = (path == null) ? t.name : (t.name + "/" + path);
+		}
+		return null;
+	}
+
+	private void SetSoundEvent(StudioEventEmitter emitter, string soundEvent)
+	{
+		if (emitter != null)
+		{
+			emitter.Event = soundEvent;
+			emitter.Lookup();
+		}
+	}
+
 	public virtual void OnDrawGizmosSelected()
 	{
 		for (int i = 0; i < 8; i++)
