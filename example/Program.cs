@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Example
 {
@@ -64,7 +65,10 @@ events (T in game seconds, HOLD in seconds, default one tenth):
 			while (!Host.QuitRequested && Time.time < end)
 			{
 				script?.Apply(Time.time);
+				string scene = SceneManager.GetActiveScene().name;
 				Host.Step();
+				if (SceneManager.GetActiveScene().name != scene)
+					Debug.Log("scene loaded: " + SceneManager.GetActiveScene().name);
 			}
 		}
 	}

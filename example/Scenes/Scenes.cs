@@ -3,10 +3,15 @@ using UnityEngine;
 
 namespace Example
 {
-	public static partial class Scenes
+	public static class Scenes
 	{
 		public static void RegisterAll()
 		{
+			Host.RegisterScene(SplashScene.Name, SplashScene.Build);
+			Host.RegisterScene(MainMenuScene.Name, MainMenuScene.Build);
+			Host.RegisterScene(LevelScene.Name, LevelScene.Build);
+			Host.RegisterScene(CreditsScene.Name, CreditsScene.Build);
+			Host.RegisterScene(WikiScene.Name, WikiScene.Build);
 		}
 	}
 }

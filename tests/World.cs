@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using Example;
+using LanleLia.Save;
+using LanleLia.Text;
+using UnityEngine;
+
+namespace Tests
+{
+	/// <summary>Starts the program as the example does, on a save folder of the test's own.</summary>
+	public static class World
+	{
+		public static string NewSaveFolder()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "gametest_" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(path);
+			return path;
+		}
+
+		/// <summary>A fresh start of the program in a scene: nothing kept from an earlier run but the save folder.</summary>
+		public static void Start(string scene, string saveFolder = null, bool debugBuild = false)
+		{
+			Host.Reset();
+			Host.IsDebugBuild = debugBuild;
+			Host.PersistentDataPath = saveFolder ?? NewSaveFolder();
+			Host.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+			SaveMap.DeleteAll();
+			TextManager.GetInstance().currLang = "en";
+			TopicManager.m_recentTopics.Clear();
+			new TopicManager().InitializeTopicManager();
+			Session.Start(scene);
+		}
+
+		public static void Run(float seconds, params string[] events)
+		{
+			var script = new Script();
+			foreach (string e in events)
+				script.Add(e.StartsWith("@") ? e : "@" + (Time.time + 0.001f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + e);
+			Session.Run(seconds, script);
+		}
+	}
+}
