@@ -1,4 +1,6 @@
-// The WIKI scene: the objects its scripts look up by name or are wired to.
+// The WIKI scene: the test screen of the encyclopedia look-up ("example") and the framework's manager
+// object it loads the save from. The look-ups go to the local stand-in of the encyclopedia's server.
+using Stubs;
 using UnityEngine;
 
 namespace Example
@@ -9,6 +11,9 @@ namespace Example
 
 		public static void Build()
 		{
+			WWW.Proxy = WikiServer.Start();
+			Example.Build.LanleLiaManager();
+			Example.Build.Obj("example", null, typeof(global::example));
 		}
 	}
 }

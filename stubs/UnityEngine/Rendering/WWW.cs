@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.WWW: a real HTTP GET started at construction on a background task; coroutines may
 // yield it until it is done. Uses the machine's proxy settings (http_proxy etc.) or the host-side WWW.Proxy.
+// Game time is simulated, so a coroutine yielding it waits for the answer in real time (up to 10 s a frame)
+// rather than running thousands of frames meanwhile: to the game a request takes a frame or so.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -15,13 +17,14 @@ namespace UnityEngine
         public static string Proxy { get; set; }
 
         readonly CancellationTokenSource cancel = new();
+        readonly Task request;
         volatile bool done;
         byte[] body = new byte[0];
         string err;
 
         public string url { get; }
         public bool isDone => done;
-        bool IYieldable.IsDone => done;
+        bool IYieldable.IsDone => done || request.Wait(TimeSpan.FromSeconds(10));
         public byte[] bytes => done ? body : new byte[0];
         public string text => done ? Encoding.UTF8.GetString(body) : "";
         public string error => done ? err : null;
@@ -30,7 +33,7 @@ namespace UnityEngine
         {
             this.url = url;
             string proxy = Proxy;
-            Task.Run(async () =>
+            request = Task.Run(async () =>
             {
                 try
                 {
