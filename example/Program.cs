@@ -24,7 +24,9 @@ events (T in game seconds, HOLD in seconds, default one tenth):
   @T pad ACTION [HOLD]       @T padaxis ACTION VALUE [HOLD]   (the virtual gamepad)
   @T click OBJECT            (a pointer click on the UI object of that name)
   @T type TEXT               @T gui LABEL               (the immediate-mode GUI)
-  @T look                    (prints the visible UI texts, the selection and the scene)";
+  @T look                    (prints the visible UI texts, the selection and the scene)
+  @T userchange              (the platform signals a user change: the save is loaded again)
+a launcher's parameter -NAME=VALUE (such as -AUTH_PASSWORD=code for the online services) passes to the game";
 
 		public static int Main(string[] args)
 		{
@@ -41,7 +43,12 @@ events (T in game seconds, HOLD in seconds, default one tenth):
 					case "--save": Host.PersistentDataPath = Path.GetFullPath(args[++i]); break;
 					case "--script": script.AddLines(File.ReadAllLines(args[++i])); break;
 					case "--do": script.Add(args[++i]); break;
-					default: Console.Error.WriteLine(Usage); return 2;
+					default:
+						// A launcher's parameter such as -AUTH_PASSWORD=code is read by the game itself.
+						if (args[i].StartsWith("-") && args[i].Contains('='))
+							break;
+						Console.Error.WriteLine(Usage);
+						return 2;
 				}
 			}
 			Session.Start(scene);

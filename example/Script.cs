@@ -44,6 +44,7 @@ namespace Example
 				case "type": At(t, () => GUI.Type(rest)); break;
 				case "gui": At(t, () => GUI.Click(rest)); break;
 				case "look": At(t, Look); break;
+				case "userchange": At(t, UserChange); break;
 				default: throw new ArgumentException("unknown event: " + line);
 			}
 			return this;
@@ -81,6 +82,18 @@ namespace Example
 				return;
 			}
 			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+
+		/// <summary>The platform's part of a user change: the user change screen starts loading the new user's save.</summary>
+		public static void UserChange()
+		{
+			var screen = UnityEngine.Object.FindObjectOfType<changexboxuser>();
+			if (screen == null)
+			{
+				Debug.LogWarning("userchange: no user change screen in this scene");
+				return;
+			}
+			screen.StartCoroutine(screen.FadeLast());
 		}
 
 		/// <summary>Prints each visible UI text with its object's name, the selection and the active scene.</summary>

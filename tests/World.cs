@@ -24,6 +24,7 @@ namespace Tests
 			Host.IsDebugBuild = debugBuild;
 			Host.PersistentDataPath = saveFolder ?? NewSaveFolder();
 			Host.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+			SaveMap.serializedInput = null;
 			SaveMap.DeleteAll();
 			TextManager.GetInstance().currLang = "en";
 			TopicManager.m_recentTopics.Clear();
