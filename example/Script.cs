@@ -66,13 +66,14 @@ namespace Example
 
 		void Timed(float t, float hold, Action<bool> set)
 		{
+			// The release lands a frame before the hold ends, so a press that follows at once is a new press.
 			At(t, () => set(true));
-			At(t + hold, () => set(false));
+			At(t + Math.Max(hold - Host.FrameTime, 0), () => set(false));
 		}
 
 		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-		/// <summary>A pointer click on the active UI object of that name.</summary>
+		/// <summary>A pointer click on the active UI object of that name: the pointer enters it, then clicks.</summary>
 		public static void Click(string objectName)
 		{
 			GameObject target = GameObject.Find(objectName);
@@ -81,6 +82,7 @@ namespace Example
 				Debug.LogWarning("click: no active object named " + objectName);
 				return;
 			}
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
 			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 
@@ -134,6 +136,8 @@ namespace Example
 				var group = t.GetComponent<CanvasGroup>();
 				if (group != null && group.alpha <= 0.01f)
 					return true;
+				if (group != null && group.ignoreParentGroups)
+					return false;
 			}
 			return false;
 		}

@@ -7,7 +7,7 @@ using LanleLia.Controller;
 /// The event system's input module. Each frame it reads the keyboard (arrows, Return, Escape) and
 /// the pad through the ControllerManager on "LanleLiaManager" (arrows or left stick, Cross,
 /// Circle), remembers which of the two was used last, and sends Move, Submit and Cancel to the
-/// selected object. Up and down also move the selection among its siblings when no handler did.
+/// selected object. Up and down also move the selection within its panel when no handler did.
 /// </summary>
 public class MultiplatformInputModule : BaseInputModule
 {
@@ -116,19 +116,21 @@ public class MultiplatformInputModule : BaseInputModule
 		return true;
 	}
 
-	// Selects the previous (up) or next (down) active, interactable selectable among the selected
-	// object's siblings, in hierarchy order.
+	// Selects the previous (up) or next (down) active, interactable selectable of the selected object's
+	// panel (its nearest CanvasGroup, else its parent), in hierarchy order.
 	void SelectSibling(GameObject selected, bool down)
 	{
-		if (selected.transform.parent == null)
+		CanvasGroup panel = selected.GetComponentInParent<CanvasGroup>();
+		Transform scope = panel != null ? panel.transform : selected.transform.parent;
+		if (scope == null)
 		{
 			return;
 		}
 		Selectable target = null;
 		bool passed = false;
-		foreach (Transform child in selected.transform.parent)
+		foreach (Selectable selectable in scope.GetComponentsInChildren<Selectable>())
 		{
-			if (child == selected.transform)
+			if (selectable.gameObject == selected)
 			{
 				if (!down)
 				{
@@ -137,8 +139,7 @@ public class MultiplatformInputModule : BaseInputModule
 				passed = true;
 				continue;
 			}
-			Selectable selectable = child.GetComponent<Selectable>();
-			if (selectable == null || !child.gameObject.activeSelf || !selectable.IsInteractable())
+			if (!selectable.IsInteractable())
 			{
 				continue;
 			}

@@ -255,14 +255,15 @@ public partial class Wheelspedia : MonoBehaviour
 			// Title buttons are named by their Database index in Awake, so the name parses back to
 			// the entry.
 			int definitionIndex = int.Parse(titlePanels.name);
-			titlePanels.GetComponentInChildren(typeof(TextMeshProUGUI)).GetComponent<TMP_Text>().text = GetTitle(definitionIndex);
+			// Mended: includeInactive, as FilterBy above has hidden the locked titles (their lookups gave null).
+			titlePanels.GetComponentInChildren(typeof(TextMeshProUGUI), true).GetComponent<TMP_Text>().text = GetTitle(definitionIndex);
 			if (TextManager.GetInstance().needSpecialFont())
 				{
-				titlePanels.GetComponentInChildren<ChangeFont>().ChangeFontToArial();
+				titlePanels.GetComponentInChildren<ChangeFont>(true).ChangeFontToArial();
 				}
 			else
 				{
-				titlePanels.GetComponentInChildren<ChangeFont>().ChangeFontToNormal();
+				titlePanels.GetComponentInChildren<ChangeFont>(true).ChangeFontToNormal();
 				}
 			}
 
@@ -410,7 +411,8 @@ public partial class Wheelspedia : MonoBehaviour
 
 		// GetKey fires every frame while Escape is held, so BackToMenu and its callback can run
 		// more than once.
-		if(Input.GetKey(KeyCode.Escape))
+		// Mended: only while shown; hidden, Escape cleared the menu's selection (previousSelection) on every press.
+		if(Input.GetKey(KeyCode.Escape) && canvas.interactable)
             {
             BackToMenu();
             }
@@ -567,13 +569,14 @@ public partial class Wheelspedia : MonoBehaviour
         // Entries with no title in the current language show no popup.
         if (Database[index].definitions[currentLanguageIndex].title != "")
             {
+            // Mended: includeInactive, as the popup is hidden here (the lookups gave null).
             if (TextManager.GetInstance().needSpecialFont())
                 {
-                popupText.GetComponentInChildren<ChangeFont>().ChangeFontToArial();
+                popupText.GetComponentInChildren<ChangeFont>(true).ChangeFontToArial();
                 }
             else
                 {
-                popupText.GetComponentInChildren<ChangeFont>().ChangeFontToNormal();
+                popupText.GetComponentInChildren<ChangeFont>(true).ChangeFontToNormal();
                 }
             popupText.text = WWW.UnEscapeURL(Database[index].definitions[currentLanguageIndex].title);
             popup.SetActive(true);
