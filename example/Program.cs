@@ -12,10 +12,11 @@ namespace Example
 	public static class Program
 	{
 		const string Usage =
-@"usage: example [--scene NAME] [--seconds N] [--debug] [--save DIR] [--script FILE] [--do ""@T EVENT""]...
+@"usage: example [--scene NAME] [--seconds N] [--debug] [--editor] [--save DIR] [--script FILE] [--do ""@T EVENT""]...
   --scene    scene to start in (default SPLASH)
   --seconds  game seconds to run (default 60); the run also ends on Application.Quit
   --debug    a debug build (Debug.isDebugBuild)
+  --editor   run as in the editor (Application.isEditor)
   --save     folder for saves (Application.persistentDataPath; default $GAME_SAVE_DIR or ./save)
   --script   a file of timed events, one per line; --do adds one event
 events (T in game seconds, HOLD in seconds, default one tenth):
@@ -40,6 +41,7 @@ a launcher's parameter -NAME=VALUE (such as -AUTH_PASSWORD=code for the online s
 					case "--scene": scene = args[++i]; break;
 					case "--seconds": seconds = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
 					case "--debug": Host.IsDebugBuild = true; break;
+					case "--editor": Host.IsEditor = true; break;
 					case "--save": Host.PersistentDataPath = Path.GetFullPath(args[++i]); break;
 					case "--script": script.AddLines(File.ReadAllLines(args[++i])); break;
 					case "--do": script.Add(args[++i]); break;
