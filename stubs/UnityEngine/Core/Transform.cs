@@ -23,11 +23,16 @@ namespace UnityEngine
             get => m_Parent is null ? lp : m_Parent.TransformPoint(lp);
             set => lp = m_Parent is null ? value : m_Parent.InverseTransformPoint(value);
         }
+        // Under a parent mirrored on an axis (negative lossyScale) a child's turns are mirrored too: the world
+        // rotation is the rotation part of the world matrix, the mirror stays in the scale (as lossyScale shows).
         public Quaternion rotation
         {
-            get => m_Parent is null ? lr : m_Parent.rotation * lr;
-            set => lr = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
+            get => m_Parent is null ? lr : m_Parent.rotation * Mirror(lr, m_Parent.lossyScale);
+            set => lr = m_Parent is null ? value : Mirror(Quaternion.Inverse(m_Parent.rotation) * value, m_Parent.lossyScale);
         }
+        static Quaternion Mirror(Quaternion q, Vector3 s)
+            => new Quaternion(s.y * s.z < 0 ? -q.x : q.x, s.x * s.z < 0 ? -q.y : q.y, s.x * s.y < 0 ? -q.z : q.z, q.w);
+        static Vector3 Signs(Vector3 s) => new Vector3(s.x < 0 ? -1 : 1, s.y < 0 ? -1 : 1, s.z < 0 ? -1 : 1);
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_Parent is null ? ls : Vector3.Scale(m_Parent.lossyScale, ls);
         public Vector3 forward => rotation * new Vector3(0, 0, 1);
@@ -44,9 +49,10 @@ namespace UnityEngine
             if (m_Parent is not null) p = m_Parent.InverseTransformPoint(p);
             return Divide(Quaternion.Inverse(lr) * (p - lp), ls);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 TransformDirection(float x, float y, float z) => rotation * new Vector3(x, y, z);
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        // Not affected by the scale's size, but by its sign: a mirrored local axis points the mirrored way.
+        public Vector3 TransformDirection(Vector3 d) => rotation * Vector3.Scale(Signs(lossyScale), d);
+        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
+        public Vector3 InverseTransformDirection(Vector3 d) => Vector3.Scale(Signs(lossyScale), Quaternion.Inverse(rotation) * d);
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
             => position += relativeTo == Space.World ? translation : TransformDirection(translation);
 

@@ -56,7 +56,8 @@ namespace UnityEngine
             float angle = MathF.Acos(Mathf.Clamp(Dot(cd, td), -1f, 1f));
             float step = Math.Max(Math.Min(maxRadiansDelta, angle), angle - MathF.PI);
             Vector3 axis = Cross(cd, td);
-            if (axis.sqrMagnitude < 1e-12f) axis = Cross(cd, Math.Abs(cd.y) < 0.99f ? up : right);
+            // Opposite directions: turn in the plane of the vertical (a level vector turns level).
+            if (axis.sqrMagnitude < 1e-12f) axis = Cross(Cross(cd, Math.Abs(cd.y) < 0.99f ? up : right), cd);
             Vector3 dir = Quaternion.AngleAxis(step * Mathf.Rad2Deg, axis) * cd;
             return dir * Mathf.MoveTowards(cm, tm, maxMagnitudeDelta);
         }

@@ -196,7 +196,7 @@ namespace UnityEngine
             bool found = false;
             foreach (var c in Colliders(layerMask))
             {
-                if (!RayHitsBox(c.bounds, origin, dir, best)) continue;
+                if (!NearRay(c, origin, dir, best) || !RayHitsBox(c.bounds, origin, dir, best)) continue;
                 if (c.Raycast(origin, dir, best, out float dist, out Vector3 normal) && (!found || dist < best))
                 {
                     best = dist;
@@ -205,6 +205,19 @@ namespace UnityEngine
                 }
             }
             return found;
+        }
+
+        // A quick test first: the sphere around the collider's box (one point moved instead of eight corners).
+        static bool NearRay(Collider c, Vector3 o, Vector3 d, float max)
+        {
+            if (!c.LocalBox(out Bounds box)) return true;
+            float k = 1f;
+            for (var t = c.transform; t is not null; t = t.m_Parent)
+                k *= Math.Max(Math.Abs(t.ls.x), Math.Max(Math.Abs(t.ls.y), Math.Abs(t.ls.z)));
+            float r = box.extents.magnitude * k + 1e-3f;
+            Vector3 center = c.transform.TransformPoint(box.center);
+            float along = Math.Clamp(Vector3.Dot(center - o, d), 0f, max);
+            return (o + d * along - center).sqrMagnitude <= r * r;
         }
 
         static bool RayHitsBox(Bounds b, Vector3 o, Vector3 d, float max)

@@ -16,8 +16,10 @@ namespace UnityEngine
         {
             get
             {
-                foreach (var c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.gameObject.name == "Main Camera") return c;
+                foreach (var go in Engine.Objects)
+                    if (go.m_Name == "Main Camera" && !go.m_Destroyed && go.activeInHierarchy)
+                        foreach (var c in go.components)
+                            if (c is Camera cam && cam.enabled && !cam.m_Destroyed) return cam;
                 return null;
             }
         }
