@@ -53,6 +53,9 @@ a launcher's parameter -NAME=VALUE (such as -AUTH_PASSWORD=code for the online s
 						return 2;
 				}
 			}
+			// The engine's player gives the home folder as the user's Personal folder (where captures go).
+			if (Environment.GetEnvironmentVariable("XDG_DOCUMENTS_DIR") == null)
+				Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Environment.GetEnvironmentVariable("HOME"));
 			Session.Start(scene);
 			Session.Run(seconds, script);
 			return 0;

@@ -89,7 +89,9 @@ namespace FMODUnity
     {
         // Host-side: how long a played event lasts in game seconds, unless the emitter's Length is set (>= 0).
         public static float DefaultEventLength = 2f;
-        static StudioEventEmitter() { Host.OnReset(() => DefaultEventLength = 2f); }
+        // Host-side: lengths of named events (a project's tracks), used when the emitter's Length is not set.
+        public static readonly Dictionary<string, float> EventLengths = new Dictionary<string, float>();
+        static StudioEventEmitter() { Host.OnReset(() => { DefaultEventLength = 2f; EventLengths.Clear(); }); }
 
         public string Event = "";
         public float Length = -1f;
@@ -116,7 +118,8 @@ namespace FMODUnity
 
         public bool IsPlaying()
         {
-            return playing && Time.time - startTime < (Length >= 0f ? Length : DefaultEventLength);
+            return playing && Time.time - startTime < (Length >= 0f ? Length
+                : PlayingEvent != null && EventLengths.TryGetValue(PlayingEvent, out float length) ? length : DefaultEventLength);
         }
 
         public void SetParameter(string name, float value, bool ignoreSeekSpeed = false) { parameters[name] = value; }

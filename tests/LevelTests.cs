@@ -63,7 +63,8 @@ namespace Tests
 			Assert.Contains(placed, d => d.terrainType == TERRAINTYPES.isWater);
 			Assert.Contains(placed, d => d.terrainType == TERRAINTYPES.isGround);
 			Assert.All(placed.Where(d => d.unique).GroupBy(d => d.name), g => Assert.Single(g));
-			Assert.All(placed.Where(d => d.pointOfInterest != ""), d => Assert.Contains(d, mm.pointsOfInterest));
+			// A point of interest is listed until the car passes it (then its "Passed" topic is set).
+			Assert.All(placed.Where(d => d.pointOfInterest != ""), d => Assert.True(mm.pointsOfInterest.Contains(d) || mm.tm.GetTopicValue(d.pointOfInterest + "Passed", false)));
 		}
 
 		[Fact]

@@ -182,7 +182,7 @@ namespace Example
 					ground.Add(Deco("house_" + at, DECORATIONTYPES.is3D, new Vector3(0.8f, 0.6f, 0.8f), 0.2f, 0, 0, 0.3f));
 					ground.Add(Deco("tree_" + at, DECORATIONTYPES.is3D, new Vector3(0.4f, 0.8f, 0.4f), 0.1f, 0, 3, 0, randomRotation: true));
 					ground.Add(Deco("billboard_" + at, DECORATIONTYPES.isBillboard, new Vector3(0.5f, 0.5f, 0.1f), 0.5f, 1, 3, 0));
-					Decoration landmark = Deco(landmarks[l], DECORATIONTYPES.is3D, new Vector3(1.5f, 1.5f, 1.5f), 0.6f, 1, 2, 0);
+					Decoration landmark = Deco(landmarks[l], DECORATIONTYPES.is3D, new Vector3(1.5f, 1.5f, 1.5f), 0.97f, 1, 2, 0);
 					landmark.unique = true;
 					landmark.pointOfInterest = landmarks[l];
 					ground.Add(landmark);
@@ -195,6 +195,11 @@ namespace Example
 					cypress.series = 3;
 					cypress.serieVariant = new[] { Deco("cypress_tall", DECORATIONTYPES.is3D, new Vector3(0.2f, 1.3f, 0.2f), 0, 0, 3, 0.2f) };
 					ground.Add(cypress);
+					// The lighthouse every story scene's dialogue talks about, wherever the road goes.
+					Decoration lighthouse = Deco("lighthouse", DECORATIONTYPES.is3D, new Vector3(0.6f, 2f, 0.6f), 0.97f, 1, 2, 0);
+					lighthouse.unique = true;
+					lighthouse.pointOfInterest = "lighthouse";
+					ground.Add(lighthouse);
 					sea.Add(Deco("rock", DECORATIONTYPES.is3D, new Vector3(0.6f, 0.6f, 0.6f), 0, 0, 3, 0, TERRAINTYPES.isWater, true));
 				}
 				locations[l] = new LOCATIONSDECORATIONS { locationName = (LOCATIONS)Math.Min(l, 5), groundDecorations = ground.ToArray(), seaDecorations = sea.ToArray() };

@@ -70,8 +70,9 @@ namespace Example
 			rg.roadStraightness = new[] { 0.8f, 0.6f, 0.5f, 0.4f };
 			rg.startLocation = LOCATIONS.Rome_l0;
 			rg.challengeStops = new CHALLENGESTOPS[10];
-			string[][] stops = { new[] { "tobacco", "disco" }, new[] { "hitch1" }, new[] { "hitch2" }, new string[0], new[] { "hitch3" },
-				new[] { "hitch4" }, new[] { "bank", "hitch5" }, new string[0], new string[0], new[] { "hospital", "hitch6" } };
+			// A hitchhiker per story scene (the dialogue's scene n answers "hitch<n>"), the bank and the hospital.
+			string[][] stops = { new[] { "tobacco", "disco" }, new[] { "hitch1" }, new[] { "hitch2" }, new[] { "hitch2" }, new[] { "hitch3" },
+				new[] { "hitch3" }, new[] { "bank", "hitch4" }, new[] { "hitch5" }, new[] { "hitch5" }, new[] { "hospital", "hitch6" } };
 			for (int c = 0; c < stops.Length; c++)
 				rg.challengeStops[c] = new CHALLENGESTOPS { stops = Array.ConvertAll(stops[c], t => a.stops[t]) };
 			rg.straight_road = a.straight;
@@ -236,6 +237,11 @@ namespace Example
 			mm.ospitalChallenge = new CHALLENGE9 { carColor = new Color(0.95f, 0.95f, 0.95f) };
 			Transform sounds = Make.Obj("MissionSounds").transform;
 			mm.radioEmitter = Make.Emitter("Radio", sounds, "event:/Radio/radio_01");
+			// The radio's tracks and news last minutes (the station jingle keeps the default length).
+			for (int i = 1; i <= 6; i++)
+				StudioEventEmitter.EventLengths["event:/Radio/radio_0" + i] = 150 + 10 * i;
+			for (int i = 1; i <= 4; i++)
+				StudioEventEmitter.EventLengths["event:/Radio/radio_news_0" + i] = 45;
 			mm.ambienceCoast = Make.Emitter("AmbienceCoast", sounds, "event:/Ambience/coast");
 			mm.ambienceVillage = Make.Emitter("AmbienceVillage", sounds, "event:/Ambience/village");
 			mm.ambienceRomeDay = Make.Emitter("AmbienceRomeDay", sounds, "event:/Ambience/rome_day");
@@ -253,6 +259,7 @@ namespace Example
 			mm.epilogueText = Make.Text("EpilogueText", mm.epilogueCanvas.transform);
 			mm.epilogueCanvas.gameObject.SetActive(false);
 			mm.ds = Dialogue(tm, mm, player);
+			Effects.Level();
 		}
 
 		// The dialogue: its system with the line codes and portraits, three options and the two balloon columns.
@@ -265,6 +272,8 @@ namespace Example
 			ds.linecodeManager.m_gTopicManager = tm;
 			ds.missionManager = mm;
 			ds.carReference = player;
+			ds.driverName = "Lella";
+			ds.passengerName = "Olga";
 			ds.maxTimeToSelect = 8;
 			ds.minTimeToSelect = 4;
 			ds.typeDelay = 0.03f;
@@ -286,7 +295,7 @@ namespace Example
 			em.charactersExpressions = Array.ConvertAll((CHARACTERS[])Enum.GetValues(typeof(CHARACTERS)), c => new CHARACTERSEXPRESSIONS
 			{
 				character = c,
-				expressions = Array.ConvertAll(new[] { "neutral", "happy", "sad", "angry", "surprised" }, e => new EXPRESSIONS { expressionName = e, expressionTexture = Make.Sprite(c + " " + e) })
+				expressions = Array.ConvertAll(new[] { "neutral", "happy", "sad", "angry" }, e => new EXPRESSIONS { expressionName = e, expressionTexture = Make.Sprite(c + " " + e) })
 			});
 			ds.expressionsManager = em;
 

@@ -36,6 +36,8 @@ namespace Example
 			mm.Background_image = Example.Build.Image("Map", bg);
 			mm.Background_box = Example.Build.Image("Box", bg);
 			mm.Background_logo = Example.Build.Image("Logo", bg);
+			Effects.AnimateLogo(mm.Background_logo);
+			Effects.AddCapture();
 			mm.Background_hintLabel = Label("Hint", bg);
 			mm.Background_mapCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
 			mm.Extra_MapHintImage = Hint("MapHint", bg);

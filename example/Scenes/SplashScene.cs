@@ -75,6 +75,7 @@ namespace Example
 			user.pressACanvasGroup = press;
 			user.pressText = s.pressText;
 			user.toStartText = s.toStartText;
+			Effects.AddCapture(camera.GetComponent<Camera>());
 		}
 
 		// A text with the font switch the scene gives every label (for languages the normal font lacks).

@@ -32,7 +32,9 @@ namespace UnityEngine
         public static string deviceUniqueIdentifier { get; } =
             Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
         public static string graphicsDeviceVendor => "Stand-in";
-        public static bool supportsImageEffects => true;
+        // Host-side: false acts as a device without image effects.
+        public static bool supportsImageEffects { get; set; } = true;
+        static SystemInfo() { Host.OnReset(() => supportsImageEffects = true); }
     }
 
     public static class PlayerPrefs

@@ -1,4 +1,7 @@
-// Stand-in for UnityEngine.Camera: view settings; rendering produces a blank frame of the background colour.
+// Stand-in for UnityEngine.Camera: view settings; rendering produces a blank frame of the background colour,
+// passed through the image effects (OnRenderImage) of the camera's enabled scripts.
+using System.Reflection;
+
 namespace UnityEngine
 {
     public class Camera : Behaviour
@@ -24,6 +27,26 @@ namespace UnityEngine
             }
         }
 
-        public void Render() => targetTexture?.Fill(backgroundColor);
+        static readonly System.Type[] s_EffectArgs = { typeof(RenderTexture), typeof(RenderTexture) };
+
+        // The frame goes through each image effect in component order, the last one writing the target texture.
+        public void Render()
+        {
+            RenderTexture target = targetTexture;
+            if (target == null) return;
+            var frame = target;
+            foreach (var b in gameObject.GetComponents<MonoBehaviour>())
+            {
+                var m = b.isActiveAndEnabled ? b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, s_EffectArgs, null) : null;
+                if (m == null) continue;
+                if (frame == target) { frame = new RenderTexture(target.width, target.height, 24); frame.Fill(backgroundColor); }
+                var dest = new RenderTexture(target.width, target.height, 24);
+                try { m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, new object[] { frame, dest }, null); }
+                catch (System.Exception e) { Debug.LogException(e, b); }
+                frame = dest;
+            }
+            if (frame == target) target.Fill(backgroundColor);
+            else Graphics.Blit(frame, target);
+        }
     }
 }
