@@ -124,7 +124,9 @@ namespace Example
 			var middle = new List<Transform>();
 			var left = new List<Transform>();
 			var right = new List<Transform>();
-			for (int p = 0; p < 3; p++)
+			// Listed from the block's exit back to its entry: the road generator prepends each block's points
+			// in this order, so that its whole point list (terrain outline, traffic splines) runs backwards.
+			for (int p = 2; p >= 0; p--)
 			{
 				float f = (p + 0.5f) / 3;
 				Transform Point(string n, float x)
