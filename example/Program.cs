@@ -19,7 +19,7 @@ namespace Example
   --editor   run as in the editor (Application.isEditor)
   --save     folder for saves (Application.persistentDataPath; default $GAME_SAVE_DIR or ./save)
   --script   a file of timed events, one per line; --do adds one event
-events (T in game seconds, HOLD in seconds, default one tenth):
+events (T in game seconds, HOLD in seconds, default one tenth; a space in a button or axis name is '_'):
   @T key KEYCODE [HOLD]      @T button NAME [HOLD]      @T axis NAME VALUE [HOLD]
   @T mouse BUTTON [HOLD]     @T mousepos X Y
   @T pad ACTION [HOLD]       @T padaxis ACTION VALUE [HOLD]   (the virtual gamepad)

@@ -34,8 +34,8 @@ namespace Example
 				case "key":
 					var key = (KeyCode)Enum.Parse(typeof(KeyCode), w[2]);
 					Timed(t, Hold(3), down => Input.SetKey(key, down)); break;
-				case "button": Timed(t, Hold(3), down => Input.SetButton(w[2], down)); break;
-				case "axis": Timed(t, Hold(4), down => Input.SetAxis(w[2], down ? F(w[3]) : 0)); break;
+				case "button": Timed(t, Hold(3), down => Input.SetButton(Name(w[2]), down)); break;
+				case "axis": Timed(t, Hold(4), down => Input.SetAxis(Name(w[2]), down ? F(w[3]) : 0)); break;
 				case "mouse": Timed(t, Hold(3), down => Input.SetMouseButton(int.Parse(w[2]), down)); break;
 				case "mousepos": At(t, () => Input.SetMousePosition(new Vector3(F(w[2]), F(w[3]), 0))); break;
 				case "pad": Timed(t, Hold(3), down => Rewired.ReInput.SetButton(w[2], down)); break;
@@ -72,6 +72,9 @@ namespace Example
 		}
 
 		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+		// A button or axis name with a space is written with '_' (Mouse_X).
+		static string Name(string s) => s.Replace('_', ' ');
 
 		/// <summary>A pointer click on the active UI object of that name: the pointer enters it, then clicks.</summary>
 		public static void Click(string objectName)

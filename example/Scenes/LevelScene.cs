@@ -103,6 +103,7 @@ namespace Example
 			GameObject mainCamera = Make.Obj("Main Camera", pivot, typeof(Camera), typeof(NewCameraFollow));
 			mainCamera.transform.localPosition = new Vector3(0, 40, -40);
 			mainCamera.transform.localRotation = Quaternion.Euler(45, 0, 0);
+			mainCamera.GetComponent<Camera>().fieldOfView = 8; // what scenic mode (no zoom animation) starts with
 			NewCameraFollow follow = mainCamera.GetComponent<NewCameraFollow>();
 			follow.playerCar = player;
 			follow.cameraPivot = pivot;
@@ -124,6 +125,7 @@ namespace Example
 
 			Light sun = Make.Obj("Sun", null, typeof(Light)).GetComponent<Light>();
 			sun.transform.rotation = Quaternion.Euler(50, -30, 0);
+			sun.shadows = LightShadows.Soft; // the day keeps the scene's shadows; night turns them off
 			pm.decGen = dg;
 			pm.roadGen = rg;
 			pm.dayLength = 300;
