@@ -23,17 +23,7 @@ namespace Tests
 			finally { Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", old); Directory.Delete(home, true); }
 		}
 
-		static void StartLevel()
-		{
-			MissionManager.nextLevel = true;
-			MissionManager.startLocation = LOCATIONS.Rome_l0;
-			MissionManager.selectedScene = MissionManager.challenge = 1;
-			MissionManager.startFromCivitavecchia = MissionManager.startFromBracciano = false;
-			PaletteManager.blackWhiteMode = PaletteManager._1978Mode = false;
-			GameClass.scenicMode = false;
-			SelectCar.selectedCar = -1;
-			World.Start("LEVEL");
-		}
+		static void StartLevel() => World.StartLevel();
 
 		static (int width, int height, byte colourType) Png(string file)
 		{

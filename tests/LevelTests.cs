@@ -8,20 +8,8 @@ namespace Tests
 	// driving, and the traffic on the lanes.
 	public class LevelTests
 	{
-		// Starts the level as the menu hands it over: a story scene at a location with its challenge.
 		static MissionManager StartLevel(LOCATIONS location = LOCATIONS.Rome_l0, int scene = 1, int challenge = 1)
-		{
-			MissionManager.nextLevel = true;
-			MissionManager.startLocation = location;
-			MissionManager.selectedScene = scene;
-			MissionManager.challenge = challenge;
-			MissionManager.startFromCivitavecchia = MissionManager.startFromBracciano = false;
-			PaletteManager.blackWhiteMode = PaletteManager._1978Mode = false;
-			GameClass.scenicMode = false;
-			SelectCar.selectedCar = -1;
-			World.Start("LEVEL");
-			return Object.FindObjectOfType<MissionManager>();
-		}
+			=> World.StartLevel(location, scene, challenge);
 
 		static Vector3[] Road(RoadGenerator rg) => rg.mainRoadBlocks.Select(b => b.transform.position).ToArray();
 

@@ -21,18 +21,11 @@ namespace Tests
 		// dialogue debug (Shift+E: two seconds to pick) and the fastest text.
 		static MissionManager Start(LOCATIONS location = LOCATIONS.Rome_l0, int scene = 1, int challenge = 1)
 		{
-			MissionManager.nextLevel = true;
-			MissionManager.startLocation = location;
-			MissionManager.selectedScene = scene;
-			MissionManager.challenge = challenge;
-			MissionManager.startFromCivitavecchia = MissionManager.startFromBracciano = false;
-			MissionManager.selectedEnding = 0;
 			GameClass.textSpeed = 10;
 			GameClass.textSize = 1;
-			SelectCar.selectedCar = -1;
-			World.Start("LEVEL", debugBuild: true);
+			MissionManager mm = World.StartLevel(location, scene, challenge, debugBuild: true);
 			World.Run(0.3f, "key LeftShift 0.2", "key E");
-			return UnityEngine.Object.FindObjectOfType<MissionManager>();
+			return mm;
 		}
 
 		static string Flat(TMP_Text t) => t.text.Replace("\n", " ");

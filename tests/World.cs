@@ -32,6 +32,22 @@ namespace Tests
 			Session.Start(scene);
 		}
 
+		/// <summary>Starts LEVEL as the menu or the previous level hands it over: a story scene at a location with its challenge.</summary>
+		public static MissionManager StartLevel(LOCATIONS location = LOCATIONS.Rome_l0, int scene = 1, int challenge = 1, bool debugBuild = false)
+		{
+			MissionManager.nextLevel = true;
+			MissionManager.startLocation = location;
+			MissionManager.selectedScene = scene;
+			MissionManager.challenge = challenge;
+			MissionManager.startFromCivitavecchia = MissionManager.startFromBracciano = false;
+			MissionManager.selectedEnding = 0;
+			PaletteManager.blackWhiteMode = PaletteManager._1978Mode = false;
+			GameClass.scenicMode = false;
+			SelectCar.selectedCar = -1;
+			Start("LEVEL", debugBuild: debugBuild);
+			return UnityEngine.Object.FindObjectOfType<MissionManager>();
+		}
+
 		public static void Run(float seconds, params string[] events)
 		{
 			var script = new Script();
