@@ -207,6 +207,7 @@ namespace Example
 			car tail = Car(Make.Obj("TailCar"), a, CARS.LANCIA_BETA_MONTECARLO, traffic: true);
 			tail.rg = rg;
 			tail.gameObject.SetActive(false);
+			tail.trafficScript.percentsPerSecond = 0.5f; // a block a second: slower than the player's top speed, faster than its lowest
 			mm.tailCarChallenge = new CHALLENGE5 { terrorist = tail.trafficScript, maxIndexDistance = 35, maxDistanceAbs = 80, carColor = new Color(0.1f, 0.1f, 0.1f) };
 			mm.burglaryChallenge = new CHALLENGE6();
 			mm.policeChallenge = new CHALLENGE7 { police = AiCar("Police", a, rg, CARS.Police, new Vector3(-0.25f, 0, 0.4f)), sirenSound = Make.Emitter("Siren", null, "event:/Cars/Extra/siren") };
