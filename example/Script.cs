@@ -76,7 +76,8 @@ namespace Example
 		// A button or axis name with a space is written with '_' (Mouse_X).
 		static string Name(string s) => s.Replace('_', ' ');
 
-		/// <summary>A pointer click on the active UI object of that name: the pointer enters it, then clicks.</summary>
+		/// <summary>A pointer click on the active UI object of that name, as the engine's pointer sends it: the
+		/// pointer enters it, presses (which selects a selectable), releases, then clicks.</summary>
 		public static void Click(string objectName)
 		{
 			GameObject target = GameObject.Find(objectName);
@@ -86,6 +87,8 @@ namespace Example
 				return;
 			}
 			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
 			ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 

@@ -190,6 +190,8 @@ namespace Tests
 			Play(1.2f, "key UpArrow", "key UpArrow", "key Return", "key DownArrow", "key DownArrow"); // Places, then its title
 			Assert.Equal("La capitale d'Italia, sul Tevere. Il viaggio parte dalla sua periferia.", wiki.definition.text);
 			Assert.Single(wiki.titleScrollView.content.Cast<Transform>(), t => t.gameObject.activeSelf);
+			Play(0.5f, "click People", "click 1"); // a click selects what it presses: People, then Olga's title
+			Assert.Equal("Una ragazza incontrata all'uscita da Roma. Fa insieme il primo tratto del viaggio.", wiki.definition.text);
 
 			Play(1, "key Escape");
 			Assert.False(wiki.content.gameObject.activeSelf);
