@@ -162,6 +162,10 @@ namespace Tests
 			Assert.Equal((int)CARS.Taxi, SelectCar.selectedCar);
 			Assert.Equal(1, MissionManager.selectedScene);
 			Assert.True(MissionManager.startFromCivitavecchia && !MissionManager.startFromBracciano && MissionManager.showPostcard);
+			Assert.Equal(CARS.Taxi, UnityEngine.Object.FindObjectOfType<car>().selectedCar); // shown during the jump
+			Play(10); // the jump plays the end of scene 1 and reloads at the start point
+			Assert.Equal((LOCATIONS.Civitavecchia_l1, 2), (MissionManager.startLocation, MissionManager.selectedScene));
+			Assert.Equal(CARS.Taxi, UnityEngine.Object.FindObjectOfType<MissionManager>().rg.playerCar.selectedCar);
 		}
 
 		[Fact]

@@ -38,16 +38,18 @@ namespace Example
 			if (GameObject.Find("LanleLiaManager") == null)
 				Make.LanleLiaManager();
 
-			// Created in the order their Awake must run: the mission sets the location and seed, the
-			// decorations make their lists, then the road is generated and the palette reads the location.
+			// Created in the order their Awake must run: the decorations make their lists and location names
+			// and the player's car takes the chosen car, both read by the mission's jump to a later start
+			// point; the mission sets the location and seed, then the road is generated and the palette reads
+			// the location.
 			TopicManager tm = Make.Obj("TopicManager", null, typeof(TopicManager)).GetComponent<TopicManager>();
-			MissionManager mm = Make.Obj("MissionManager", null, typeof(MissionManager)).GetComponent<MissionManager>();
 			DecorationsGenerator dg = Make.Obj("DecorationsGenerator", null, typeof(DecorationsGenerator)).GetComponent<DecorationsGenerator>();
+			car player = Car(Make.Obj("PlayerCar"), a, CARS.Citroen2cv);
+			MissionManager mm = Make.Obj("MissionManager", null, typeof(MissionManager)).GetComponent<MissionManager>();
 			FoamGenerator foam = Make.Obj("FoamGenerator", null, typeof(FoamGenerator)).GetComponent<FoamGenerator>();
 			RoadGenerator rg = Make.Obj("RoadGenerator", null, typeof(RoadGenerator)).GetComponent<RoadGenerator>();
 			PaletteManager pm = Make.Obj("PaletteManager", null, typeof(PaletteManager)).GetComponent<PaletteManager>();
 
-			car player = Car(Make.Obj("PlayerCar"), a, CARS.Citroen2cv);
 			player.transform.position = new Vector3(0.25f, 0, 0.8f);
 			player.autostart = true;
 			player.kineticLinesNightMaterial = Make.Material("kinetic lines night");
