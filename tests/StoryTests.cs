@@ -37,10 +37,10 @@ namespace Tests
 			return v;
 		}
 
-		static void ParkBefore(MissionManager mm, RoadBlock stop)
+		static void ParkBefore(MissionManager mm, RoadBlock stop, int blocks = 2)
 		{
 			car player = mm.rg.playerCar;
-			RoadBlock before = mm.rg.mainRoadBlocks[stop.blockIndex - 2];
+			RoadBlock before = mm.rg.mainRoadBlocks[stop.blockIndex - blocks];
 			player.transform.position = before.transform.TransformPoint(new Vector3(0.25f, 0, 0.5f));
 			player.transform.rotation = before.transform.rotation;
 			player.realDirection = player.desiredDirection = before.transform.forward;
@@ -79,7 +79,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Story_HitchhikerStopParksLowersMusicSavesAndReleasesOnGo()
+		public void Story_StopsParkLowerMusicSaveAndReleaseOnGo()
 		{
 			MissionManager mm = Start();
 			RoadBlock stop = mm.stopBlocks.Single(b => b.stopTopic == "hitch1");
@@ -96,6 +96,16 @@ namespace Tests
 			Assert.Null(mm.rg.playerCar.stoppedAtBlock ? mm.rg.playerCar.stoppedAtBlock : null);
 			Assert.False(stop.GetComponentInChildren<HitchHiker>(true).gameObject.activeSelf);
 			Assert.Equal(volume, MusicVolume(), 3);
+
+			// The bank (scene 4), with no landmark said before it: "That's the bank", the stop, then Angelo's
+			// "Drive!" sets "bankGo" and releases the car.
+			mm = Start(LOCATIONS.Civitavecchia_l1, 4, 6);
+			stop = mm.stopBlocks.Single(b => b.stopTopic == "bank");
+			ParkBefore(mm, stop, 20);
+			World.Run(43f);
+			Assert.Equal("Drive! Drive now!", Flat(mm.ds.dialogueRight[0]));
+			Assert.True(mm.tm.GetTopicValue("bankStop", false) && mm.tm.GetTopicValue("bankGo", false));
+			Assert.Null(mm.rg.playerCar.stoppedAtBlock ? mm.rg.playerCar.stoppedAtBlock : null);
 		}
 
 		[Fact]

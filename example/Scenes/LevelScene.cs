@@ -279,6 +279,7 @@ namespace Example
 			ds.carReference = player;
 			ds.driverName = "Lella";
 			ds.passengerName = "Olga";
+			ds.sLastLineBeforeStop = ""; // a loaded scene gives its serialized strings "", never null
 			ds.maxTimeToSelect = 8;
 			ds.minTimeToSelect = 4;
 			ds.typeDelay = 0.03f;
