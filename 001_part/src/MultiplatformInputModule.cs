@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using LanleLia.Controller;
 
@@ -7,7 +6,7 @@ using LanleLia.Controller;
 /// The event system's input module. Each frame it reads the keyboard (arrows, Return, Escape) and
 /// the pad through the ControllerManager on "LanleLiaManager" (arrows or left stick, Cross,
 /// Circle), remembers which of the two was used last, and sends Move, Submit and Cancel to the
-/// selected object. Up and down also move the selection within its panel when no handler did.
+/// selected object (whose selectable moves the selection or its value).
 /// </summary>
 public class MultiplatformInputModule : BaseInputModule
 {
@@ -73,10 +72,6 @@ public class MultiplatformInputModule : BaseInputModule
 			AxisEventData axisData = new AxisEventData(eventSystem);
 			axisData.moveDir = direction;
 			ExecuteEvents.Execute(selected, axisData, ExecuteEvents.moveHandler);
-			if ((direction == MoveDirection.Up || direction == MoveDirection.Down) && eventSystem.currentSelectedGameObject == selected)
-			{
-				SelectSibling(selected, direction == MoveDirection.Down);
-			}
 		}
 		if (submit && eventSystem.currentSelectedGameObject != null)
 		{
@@ -114,48 +109,5 @@ public class MultiplatformInputModule : BaseInputModule
 				direction = stick.y > 0 ? MoveDirection.Up : MoveDirection.Down;
 		}
 		return true;
-	}
-
-	// Selects the previous (up) or next (down) active, interactable selectable of the selected object's
-	// panel (its nearest CanvasGroup, else its parent), in hierarchy order.
-	void SelectSibling(GameObject selected, bool down)
-	{
-		CanvasGroup panel = selected.GetComponentInParent<CanvasGroup>();
-		Transform scope = panel != null ? panel.transform : selected.transform.parent;
-		if (scope == null)
-		{
-			return;
-		}
-		Selectable target = null;
-		bool passed = false;
-		foreach (Selectable selectable in scope.GetComponentsInChildren<Selectable>())
-		{
-			if (selectable.gameObject == selected)
-			{
-				if (!down)
-				{
-					break;
-				}
-				passed = true;
-				continue;
-			}
-			if (!selectable.IsInteractable())
-			{
-				continue;
-			}
-			if (!down)
-			{
-				target = selectable;
-			}
-			else if (passed)
-			{
-				target = selectable;
-				break;
-			}
-		}
-		if (target != null)
-		{
-			EventSystem.current.SetSelectedGameObject(target.gameObject);
-		}
 	}
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's UI controls (UnityEngine.UI): Selectable with its colour-tint transition, Button,
-// Toggle and ToggleGroup, Slider and ScrollRect.
+// Stand-in for the engine's UI controls (UnityEngine.UI): Selectable with its colour-tint transition and automatic
+// navigation, Button, Toggle and ToggleGroup, Slider and ScrollRect.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -22,7 +22,7 @@ namespace UnityEngine.UI
         };
     }
 
-    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler
+    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IMoveHandler
     {
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
@@ -110,6 +110,33 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             m_PointerDown = false;
             UpdateState();
+        }
+
+        // Automatic navigation for panels laid out as columns: up and down select the previous or next active,
+        // interactable selectable of the nearest CanvasGroup (else the parent), in hierarchy order; left and right none.
+        public Selectable FindSelectableOnUp() => Neighbour(false);
+        public Selectable FindSelectableOnDown() => Neighbour(true);
+
+        Selectable Neighbour(bool down)
+        {
+            CanvasGroup panel = GetComponentInParent<CanvasGroup>();
+            Transform scope = panel != null ? panel.transform : transform.parent;
+            if (scope == null) return null;
+            Selectable target = null;
+            bool passed = false;
+            foreach (Selectable s in scope.GetComponentsInChildren<Selectable>())
+            {
+                if (s == this) { if (!down) break; passed = true; }
+                else if (s.IsInteractable() && (!down || passed)) { target = s; if (down) break; }
+            }
+            return target;
+        }
+
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            Selectable target = eventData.moveDir == MoveDirection.Up ? FindSelectableOnUp()
+                : eventData.moveDir == MoveDirection.Down ? FindSelectableOnDown() : null;
+            if (target != null) eventData.selectedObject = target.gameObject;
         }
     }
 
@@ -215,6 +242,15 @@ namespace UnityEngine.UI
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
         public float value { get => m_Value; set => Set(value); }
+
+        // Left to right: left and right change the value by a step (1 for whole numbers, else a tenth of the range).
+        public override void OnMove(AxisEventData eventData)
+        {
+            bool horizontal = eventData.moveDir == MoveDirection.Left || eventData.moveDir == MoveDirection.Right;
+            if (!horizontal || !IsActive() || !IsInteractable()) { base.OnMove(eventData); return; }
+            float step = m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+            Set(m_Value + (eventData.moveDir == MoveDirection.Right ? step : -step));
+        }
 
         // Clamped to the range (and rounded for whole numbers); a change fires onValueChanged.
         void Set(float input)
