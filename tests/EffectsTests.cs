@@ -65,18 +65,19 @@ namespace Tests
 				Options options = UnityEngine.Object.FindObjectOfType<Options>();
 				Assert.Equal(1f, options.sensitivitySlider.value);
 				Assert.True(options.kuwahara.enabled);
-				options.sensitivitySlider.value = 2.5f;   // the player drags the slider
-				World.Run(0.2f, "key M");
-				Assert.Equal(2.5f, SaveMap.GetFloat("MouseSensitivity", 1));
+				// The player clicks the slider, then moves it a step (a tenth of 0.1..3) right twice by key and once by pad.
+				World.Run(0.9f, "key M", "@0.2 click MouseSensitivity", "@0.4 key RightArrow", "@0.6 key RightArrow", "@0.8 pad RightArrow");
+				float saved = SaveMap.GetFloat("MouseSensitivity", 1);
+				Assert.Equal(1.87, saved, 4);
 				Assert.True(AudioListener.pause);
 
 				QualitySettings.SetQualityLevel(2);   // as the main menu's options apply it
 				SceneManager.LoadScene("LEVEL");
 				World.Run(0.1f);
 				options = UnityEngine.Object.FindObjectOfType<Options>();
-				Assert.Equal(2.5f, options.sensitivitySlider.value);
+				Assert.Equal(saved, options.sensitivitySlider.value);
 				var steering = typeof(car).GetField("mouseSensitivity", BindingFlags.Instance | BindingFlags.NonPublic);
-				Assert.Equal(2.5f, steering.GetValue(GameObject.Find("PlayerCar").GetComponent<car>()));
+				Assert.Equal(saved, steering.GetValue(GameObject.Find("PlayerCar").GetComponent<car>()));
 				Assert.True(AudioListener.pause);
 				Assert.False(options.kuwahara.enabled);
 

@@ -1,9 +1,10 @@
 // The capture, options and effect components the scene builders place: the trailer capture (kept across
-// scenes once made), the level's in-game options with the mouse sensitivity slider, delete button and
-// Kuwahara effect, the colour lookup filter on the level's main camera, the level's foam debug group and
-// the main menu's animated logo.
+// scenes once made), the level's in-game options with the mouse sensitivity slider, delete button, Kuwahara
+// effect and their event system, the colour lookup filter on the level's main camera, the level's foam debug
+// group and the main menu's animated logo.
 using Colorful;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example
@@ -38,6 +39,7 @@ namespace Example
 
 		static void AddOptions(Camera camera)
 		{
+			Build.Obj("EventSystem", null, typeof(EventSystem), typeof(MultiplatformInputModule));
 			GameObject canvas = Build.Ui("OptionsCanvas", null, typeof(Canvas));
 			Options options = canvas.AddComponent<Options>();
 			options.sensitivitySlider = Build.Ui<Slider>("MouseSensitivity", canvas.transform);
