@@ -53,6 +53,10 @@ namespace Tests
 			string[] frames = Directory.GetFiles(Path.Combine(docs, "ValroNex_TRAILER1"), "* shotValroNex_take1.png");
 			Assert.InRange(frames.Length, 11, 13);
 			Assert.Equal((1920, 1080, (byte)2), Png(frames[0]));
+
+			World.Start("SPLASH", Application.persistentDataPath);   // a fresh start on the same save: the next take
+			World.Run(0.3f, "@0.1 key R");
+			Assert.NotEmpty(Directory.GetFiles(Path.Combine(docs, "ValroNex_TRAILER2"), "* shotValroNex_take2.png"));
 		});
 
 		[Fact]

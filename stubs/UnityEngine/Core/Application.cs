@@ -1,6 +1,9 @@
 // Stand-in for the engine's Application, SystemInfo and PlayerPrefs: the player's environment, fed by the host.
+// PlayerPrefs are kept across runs in the file "prefs" (a line "key=value" each) in persistentDataPath: read on
+// first use after a host reset, written on every change.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -39,12 +42,16 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> s_Values = new();
+        static Dictionary<string, int> s_Values;
+        static string FilePath => Path.Combine(Application.persistentDataPath, "prefs");
+        static Dictionary<string, int> Values => s_Values ??= !File.Exists(FilePath) ? new() : File.ReadAllLines(FilePath)
+            .ToDictionary(l => l[..l.LastIndexOf('=')], l => int.Parse(l[(l.LastIndexOf('=') + 1)..]));
 
-        public static int GetInt(string key, int defaultValue = 0) => s_Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static void SetInt(string key, int value) => s_Values[key] = value;
-        public static bool HasKey(string key) => s_Values.ContainsKey(key);
-        public static void DeleteAll() => s_Values.Clear();
-        public static void Save() { }
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out int i) ? i : defaultValue;
+        public static void SetInt(string key, int value) { Values[key] = value; Save(); }
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static void DeleteAll() { Values.Clear(); Save(); }
+        public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => p.Key + "=" + p.Value));
+        internal static void Unload() => s_Values = null;
     }
 }

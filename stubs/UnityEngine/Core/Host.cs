@@ -85,7 +85,7 @@ namespace UnityEngine
             Engine.Clear();
             Time.Reset();
             Input.Reset();
-            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Unload();
             QuitRequested = false;
             ResetHooks?.Invoke();
         }
