@@ -1,8 +1,9 @@
 // Stand-in for the Epic Online Services C# SDK (the property-style API before 1.15) as the scripts call it:
 // platform, logging, auth, connect, stats and achievements.
-// A plain stand-in of an online sign-in service, kept in memory: logins succeed, calls complete on a later
-// PlatformInterface.Tick() like the real SDK, stats and unlocked achievements are kept per product user and
-// readable host-side through PlatformInterface.Stats and PlatformInterface.UnlockedAchievements.
+// A plain stand-in of an online sign-in service, kept in memory: logins with a token succeed (an empty one is
+// refused as invalid parameters), calls complete on a later PlatformInterface.Tick() like the real SDK, stats
+// and unlocked achievements are kept per product user and readable host-side through PlatformInterface.Stats
+// and PlatformInterface.UnlockedAchievements.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -212,7 +213,7 @@ namespace Epic.OnlineServices.Auth
         {
             Credentials c = options?.Credentials;
             EpicAccountId account = null;
-            if (c != null) {
+            if (c != null && !string.IsNullOrEmpty(c.Token)) {
                 account = new EpicAccountId(Ids.Hex("epic:" + c.Type + ":" + c.Id + ":" + c.Token));
                 PlatformInterface.Tokens["eat-" + account.id] = account;
             }

@@ -99,10 +99,10 @@ namespace Tests
 			Assert.True(SaveMap.GetBool("achievement1") && SaveMap.GetBool("achievement4") && SaveMap.GetBool("achievement24"), "achievements");
 			Assert.Contains("Unlocked achievement 4", OnScreenLog.Lines);
 			World.Run(0.5f);
-			var user = PlatformInterface.UnlockedAchievements.Keys.Single();
-			Assert.Equal(new[] { "ACH_1", "ACH_24", "ACH_4" }, PlatformInterface.UnlockedAchievements[user].OrderBy(a => a));
-			Assert.Equal(1, PlatformInterface.Stats[user]["ENDINGS"]);
-			Assert.Equal(1, PlatformInterface.Stats[user]["CARS"]);
+			// Started with no exchange code: the sign-in is refused, the service gets nothing, the save keeps all.
+			Assert.Contains("Error: Login error: InvalidParameters", log);
+			Assert.Contains("Error: ProductUserId is null. SetStat: ENDINGS 1", log);
+			Assert.Contains("Error: ProductUserId is null. UnlockAchievement: ACH_4", log);
 			Assert.Contains("ending3", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt")));
 			Assert.Equal(new[] { 1, 4, 24 }, Enumerable.Range(0, 25).Where(i => credits.achievementsObj[i].activeSelf));
 
@@ -128,7 +128,7 @@ namespace Tests
 			try
 			{
 				// Started on its own, the credits send their stats in the frame the login starts.
-				World.Start("CREDITS");
+				World.Start("CREDITS", launcherArgs: "-AUTH_PASSWORD=code");
 				World.Run(0.5f);
 			}
 			finally { Host.Log = consoleLog; }
@@ -156,7 +156,7 @@ namespace Tests
 		public void AllEndingsAndAllCarsGiveTheirTrophies()
 		{
 			Flags(false, false);
-			World.Start("CREDITS");
+			World.Start("CREDITS", launcherArgs: "-AUTH_PASSWORD=code");
 			World.Run(1);
 			for (int k = 0; k < 12; k++)
 				SaveMap.SetString(Enum.GetName(typeof(CARS), k), "unlocked");
@@ -170,6 +170,7 @@ namespace Tests
 			var user = PlatformInterface.Stats.Keys.Single();
 			Assert.Equal(13, PlatformInterface.Stats[user]["CARS"]);
 			Assert.Equal(16, PlatformInterface.Stats[user]["ENDINGS"]);
+			Assert.Contains("ACH_21", PlatformInterface.UnlockedAchievements[user]);
 		}
 	}
 }

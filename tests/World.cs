@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Example;
 using LanleLia.Save;
 using LanleLia.Text;
@@ -17,9 +19,14 @@ namespace Tests
 			return path;
 		}
 
-		/// <summary>A fresh start of the program in a scene: nothing kept from an earlier run but the save folder.</summary>
-		public static void Start(string scene, string saveFolder = null, bool debugBuild = false)
+		static readonly string[] ProcessArgs = Environment.GetCommandLineArgs();
+
+		/// <summary>A fresh start of the program in a scene: nothing kept from an earlier run but the save folder.
+		/// The launcher's parameters (-AUTH_PASSWORD=CODE) go on the command line, where the game reads them.</summary>
+		public static void Start(string scene, string saveFolder = null, bool debugBuild = false, params string[] launcherArgs)
 		{
+			typeof(Environment).GetField("s_commandLineArgs", BindingFlags.NonPublic | BindingFlags.Static)
+				.SetValue(null, ProcessArgs.Concat(launcherArgs).ToArray());
 			Host.Reset();
 			Host.IsDebugBuild = debugBuild;
 			Host.PersistentDataPath = saveFolder ?? NewSaveFolder();
