@@ -86,7 +86,8 @@ namespace Tests
 			Play(1.5f, "key DownArrow", "key DownArrow", "key DownArrow", "key Return", "key RightArrow");
 			MainMenuManager mm = Menu;
 			Assert.Equal("Nuova partita", mm.MainMenu_newGameButtonText.text);
-			Play(1.5f, "key RightArrow", "key DownArrow", "key LeftArrow", "key LeftArrow", "key DownArrow", "key LeftArrow");
+			// A click on a value cell changes it (5 wraps to 0) and gives the arrows back to its row.
+			Play(2, "key RightArrow", "key DownArrow", "click Button_MusicVolumeValue", "key RightArrow", "key RightArrow", "key RightArrow", "key DownArrow", "key LeftArrow");
 			Assert.Equal("Русский", mm.Options_languageValueButtonText.text);
 			Assert.Equal("placeholder special font", mm.MainMenu_newGameButtonText.font.name);
 			Assert.Equal(0.6f, BusVolume("bus:/MUSIC"), 3);

@@ -78,15 +78,15 @@ namespace Example
 
 			// Options: each row a label button named as ButtonManager dispatches, and its value beside it.
 			p = Panel(mm, "Options", new Vector3(300, -100, 0), 1.5f, out mm.Options_canvasGroup);
-			mm.Options_languageButtonText = Row(p, "Button_Language", out mm.Options_languageValueButtonText);
-			mm.Options_musicVolumeButtonText = Row(p, "Button_MusicVolume", out mm.Options_musicVolumeValueButtonText);
-			mm.Options_sfxVolumeButtonText = Row(p, "Button_SfxVolume", out mm.Options_sfxVolumeValueButtonText);
-			mm.Options_textSizeButtonText = Row(p, "Button_TextSize", out mm.Options_textSizeValueButtonText);
-			mm.Options_textSpeedButtonText = Row(p, "Button_TextSpeed", out mm.Options_textSpeedValueButtonText);
-			mm.Options_resolutionButtonText = Row(p, "Button_Resolution", out mm.Options_resolutionValueButtonText);
-			mm.Options_fullscreenButtonText = Row(p, "Button_FullScreen", out mm.Options_fullscreenValueButtonText);
-			mm.Options_qualityButtonText = Row(p, "Button_Quality", out mm.Options_qualityValueButtonText);
-			mm.Options_vsyncButtonText = Row(p, "Button_Vsync", out mm.Options_vsyncValueButtonText);
+			mm.Options_languageButtonText = Row(p, "Button_Language", mm.Options_LanguageValueButton, out mm.Options_languageValueButtonText);
+			mm.Options_musicVolumeButtonText = Row(p, "Button_MusicVolume", mm.Options_MusicValueButton, out mm.Options_musicVolumeValueButtonText);
+			mm.Options_sfxVolumeButtonText = Row(p, "Button_SfxVolume", mm.Options_SFXValueButton, out mm.Options_sfxVolumeValueButtonText);
+			mm.Options_textSizeButtonText = Row(p, "Button_TextSize", null, out mm.Options_textSizeValueButtonText);
+			mm.Options_textSpeedButtonText = Row(p, "Button_TextSpeed", null, out mm.Options_textSpeedValueButtonText);
+			mm.Options_resolutionButtonText = Row(p, "Button_Resolution", mm.Options_ResolutionValueButton, out mm.Options_resolutionValueButtonText);
+			mm.Options_fullscreenButtonText = Row(p, "Button_FullScreen", mm.Options_FullscreenValueButton, out mm.Options_fullscreenValueButtonText);
+			mm.Options_qualityButtonText = Row(p, "Button_Quality", mm.Options_QualityValueButton, out mm.Options_qualityValueButtonText);
+			mm.Options_vsyncButtonText = Row(p, "Button_Vsync", mm.Options_VSyncValueButton, out mm.Options_vsyncValueButtonText);
 			mm.Options_editControlsButtonText = Button(p, "Button_EditControls", mm.Options_EditControlsButton);
 			mm.Options_deleteSavesButtonText = Button(p, "Button_DeleteSaves", mm.Options_DeleteSavesButton);
 			mm.Options_applyButtonText = Button(p, "Button_Apply", mm.Options_ApplyButton);
@@ -190,11 +190,19 @@ namespace Example
 			return Label("Text", go.transform);
 		}
 
-		// An option row: its label button (left/right and Return change it) and its value, which a click changes.
-		static TextMeshProUGUI Row(Transform panel, string name, out TextMeshProUGUI value)
+		// An option row: its label button (left/right and Return change it) and its value, which a click changes;
+		// a value with a handler is a button, out of the arrows' way, whose click hands the selection back to the row.
+		static TextMeshProUGUI Row(Transform panel, string name, UnityAction valueClick, out TextMeshProUGUI value)
 		{
 			TextMeshProUGUI label = Button(panel, name, null, true);
-			value = Label("Text", Example.Build.Ui(name + "Value", panel, typeof(ButtonManager)).transform);
+			var cell = Example.Build.Ui(name + "Value", panel, typeof(ButtonManager));
+			if (valueClick != null)
+			{
+				var button = cell.AddComponent<Button>();
+				button.navigation = new Navigation { mode = Navigation.Mode.None };
+				button.onClick.AddListener(valueClick);
+			}
+			value = Label("Text", cell.transform);
 			return label;
 		}
 

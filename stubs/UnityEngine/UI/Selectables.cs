@@ -1,5 +1,5 @@
 // Stand-in for the engine's UI controls (UnityEngine.UI): Selectable with its colour-tint transition and automatic
-// navigation, Button, Toggle and ToggleGroup, Slider and ScrollRect.
+// navigation (a mode of None leaves it out), Button, Toggle and ToggleGroup, Slider and ScrollRect.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -22,11 +22,20 @@ namespace UnityEngine.UI
         };
     }
 
+    [Serializable]
+    public struct Navigation
+    {
+        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public Mode mode;
+        public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
+    }
+
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IMoveHandler
     {
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
+        [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
         bool m_PointerInside, m_PointerDown;
 
         public bool interactable
@@ -54,6 +63,7 @@ namespace UnityEngine.UI
         }
 
         public ColorBlock colors { get => m_Colors; set { m_Colors = value; UpdateState(); } }
+        public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
 
         // Interactable itself and under every enabled CanvasGroup up to one that ignores its parents.
         public virtual bool IsInteractable()
@@ -113,7 +123,8 @@ namespace UnityEngine.UI
         }
 
         // Automatic navigation for panels laid out as columns: up and down select the previous or next active,
-        // interactable selectable of the nearest CanvasGroup (else the parent), in hierarchy order; left and right none.
+        // interactable, navigable selectable of the nearest CanvasGroup (else the parent), in hierarchy order; left
+        // and right none.
         public Selectable FindSelectableOnUp() => Neighbour(false);
         public Selectable FindSelectableOnDown() => Neighbour(true);
 
@@ -127,7 +138,7 @@ namespace UnityEngine.UI
             foreach (Selectable s in scope.GetComponentsInChildren<Selectable>())
             {
                 if (s == this) { if (!down) break; passed = true; }
-                else if (s.IsInteractable() && (!down || passed)) { target = s; if (down) break; }
+                else if (s.IsInteractable() && s.m_Navigation.mode != Navigation.Mode.None && (!down || passed)) { target = s; if (down) break; }
             }
             return target;
         }
