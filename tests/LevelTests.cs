@@ -62,7 +62,7 @@ namespace Tests
 			// It starts rolling by itself up to its minimum speed.
 			World.Run(2.5f);
 			Assert.InRange(player.currentSpeed, player.minSpeed, player.minSpeed + 0.1f);
-			World.Run(2.5f, "button Accelerate 2.4");
+			World.Run(2.5f, "key Space 2.4"); // the keyboard player holds Space
 			Assert.True(player.currentSpeed > 2.5f && player.currentSpeed < player.topSpeed);
 			World.Run(2.6f);
 			Assert.InRange(player.currentSpeed, player.minSpeed - 0.05f, player.minSpeed + 0.1f);

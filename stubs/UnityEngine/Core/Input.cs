@@ -1,4 +1,5 @@
-// Stand-in for the engine's Input: key, button, axis and mouse state set by the host, with per-frame edges.
+// Stand-in for the engine's Input: key, button, axis and mouse state set by the host, with per-frame edges; the
+// project's input settings bind keys to the named buttons and axes.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -66,9 +67,11 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => s_Keys.Held(key);
         public static bool GetKeyDown(KeyCode key) => s_Keys.Down(key);
         public static bool GetKeyUp(KeyCode key) => s_Keys.Up(key);
-        public static bool GetButton(string buttonName) => s_Buttons.Held(buttonName);
-        public static bool GetButtonDown(string buttonName) => s_Buttons.Down(buttonName);
-        public static bool GetButtonUp(string buttonName) => s_Buttons.Up(buttonName);
+        // A button set by the host, or the key the project's input settings bind to it (Accelerate: Space).
+        static readonly Dictionary<string, KeyCode> s_ButtonKeys = new() { ["Accelerate"] = KeyCode.Space };
+        public static bool GetButton(string buttonName) => s_Buttons.Held(buttonName) || s_ButtonKeys.TryGetValue(buttonName, out var k) && GetKey(k);
+        public static bool GetButtonDown(string buttonName) => s_Buttons.Down(buttonName) || s_ButtonKeys.TryGetValue(buttonName, out var k) && GetKeyDown(k);
+        public static bool GetButtonUp(string buttonName) => s_Buttons.Up(buttonName) || s_ButtonKeys.TryGetValue(buttonName, out var k) && GetKeyUp(k);
         public static bool GetMouseButton(int button) => s_Mouse.Held(button);
         public static bool GetMouseButtonDown(int button) => s_Mouse.Down(button);
         public static bool GetMouseButtonUp(int button) => s_Mouse.Up(button);
