@@ -133,7 +133,10 @@ namespace Tests
 			Assert.Equal(filter.amount, material.GetFloat("_Amount"));
 			Assert.Single(Directory.GetFiles(docs, "WOAscreen_*.png"));
 
-			// The foam debug group: foam under each body crossing the water, none under the roofs, all hidden.
+			// The level keeps its location's water height (Rome's); the foam debug scene sets its own: foam under
+			// each body crossing the water, none under the roofs, all hidden.
+			Assert.Equal(-0.305f, GameObject.Find("FoamGenerator").GetComponent<FoamGenerator>().waterHeight);
+			World.Start(Example.Effects.DebugFoamScene);
 			var cars = GameObject.Find("DebugFoam").GetComponent<DebugFoam>().objectParent;
 			foreach (Transform c in cars)
 			{

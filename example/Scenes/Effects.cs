@@ -1,7 +1,7 @@
 // The capture, options and effect components the scene builders place: the trailer capture (kept across
 // scenes once made), the level's in-game options with the mouse sensitivity slider, delete button, Kuwahara
-// effect and their event system, the colour lookup filter on the level's main camera, the level's foam debug
-// group and the main menu's animated logo.
+// effect and their event system, the colour lookup filter on the level's main camera, the foam debug scene
+// and the main menu's animated logo.
 using Colorful;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -22,7 +22,9 @@ namespace Example
 			return capture;
 		}
 
-		/// <summary>The LEVEL's share: capture of its two cameras, options, lookup filter and the foam debug group.</summary>
+		public const string DebugFoamScene = "DEBUGFOAM";
+
+		/// <summary>The LEVEL's share: capture of its two cameras, options and lookup filter.</summary>
 		public static void Level()
 		{
 			Camera main = GameObject.Find("Main Camera").GetComponent<Camera>();
@@ -33,8 +35,15 @@ namespace Example
 			filter.shader = Shader.Find("Hidden/Lookup Filter");
 			filter.lookupTexture = Build.Texture("colour lookup");
 			filter.amount = 1f;
+		}
 
-			AddDebugFoam(GameObject.Find("FoamGenerator").GetComponent<FoamGenerator>());
+		/// <summary>The foam debug scene: a foam generator and the debug group, whose Awake sets the generator's water
+		/// height to its own (so it stays out of the played LEVEL, which keeps the location's).</summary>
+		public static void BuildDebugFoam()
+		{
+			var foamGen = Build.Obj("FoamGenerator", null, typeof(FoamGenerator)).GetComponent<FoamGenerator>();
+			foamGen.waterHeight = -0.3f;
+			AddDebugFoam(foamGen);
 		}
 
 		static void AddOptions(Camera camera)

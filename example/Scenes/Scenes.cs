@@ -12,6 +12,7 @@ namespace Example
 			Host.RegisterScene(LevelScene.Name, LevelScene.Build);
 			Host.RegisterScene(CreditsScene.Name, CreditsScene.Build);
 			Host.RegisterScene(WikiScene.Name, WikiScene.Build);
+			Host.RegisterScene(Effects.DebugFoamScene, Effects.BuildDebugFoam);
 		}
 	}
 }
