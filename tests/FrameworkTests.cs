@@ -171,10 +171,8 @@ namespace Tests
 			Assert.Equal("Sì", texts.GetText("Yes"));
 			Assert.False(texts.needSpecialFont());
 
-			// Russian has only a few keys: the others come in English.
-			texts.currLang = "ru";
-			Assert.True(texts.needSpecialFont());
-			Assert.Equal("Да", texts.GetText("Yes"));
+			// A language with no text for a key gives the English one.
+			texts.currLang = "fr";
 			Assert.Equal("Apply", texts.GetText("Apply"));
 			Assert.Equal("NO_SUCH_KEY", texts.GetText("NO_SUCH_KEY"));
 

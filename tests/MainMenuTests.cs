@@ -87,19 +87,19 @@ namespace Tests
 			MainMenuManager mm = Menu;
 			Assert.Equal("Nuova partita", mm.MainMenu_newGameButtonText.text);
 			// A click on a value cell changes it (5 wraps to 0) and gives the arrows back to its row.
-			Play(2, "key RightArrow", "key DownArrow", "click Button_MusicVolumeValue", "key RightArrow", "key RightArrow", "key RightArrow", "key DownArrow", "key LeftArrow");
-			Assert.Equal("Русский", mm.Options_languageValueButtonText.text);
-			Assert.Equal("placeholder special font", mm.MainMenu_newGameButtonText.font.name);
+			Play(2, "key DownArrow", "click Button_MusicVolumeValue", "key RightArrow", "key RightArrow", "key RightArrow", "key DownArrow", "key LeftArrow");
+			Assert.Equal("Italiano", mm.Options_languageValueButtonText.text);
+			Assert.Equal(new[] { "English", "Italiano" }, TextManager.GetInstance().GetSupportedLanguages()); // only the languages played in full
 			Assert.Equal(0.6f, BusVolume("bus:/MUSIC"), 3);
 			Assert.Equal(0.8f, BusVolume("bus:/SFX"), 3);
 			Play(1, "key Escape");
 			Assert.True(Shown(mm.MainMenu_canvasGroup));
-			Assert.Contains("s|language|ru", File.ReadAllText(Path.Combine(folder, "PlayerPrefs.txt")));
+			Assert.Contains("s|language|it", File.ReadAllText(Path.Combine(folder, "PlayerPrefs.txt")));
 
 			World.Start("SPLASH", folder);
 			World.Run(6);
 			mm = Menu;
-			Assert.Equal("Новая игра", mm.MainMenu_newGameButtonText.text);
+			Assert.Equal("Nuova partita", mm.MainMenu_newGameButtonText.text);
 			Assert.Equal(3, GameClass.musicVolume);
 			Assert.Equal(0.6f, BusVolume("bus:/MUSIC"), 3);
 
@@ -107,7 +107,7 @@ namespace Tests
 				.Concat(Enumerable.Repeat("key DownArrow", 10)).Concat(new[] { "key Return", "key DownArrow", "key Return" }).ToArray());
 			Assert.True(Shown(mm.Options_canvasGroup));
 			string save = File.ReadAllText(Path.Combine(folder, "PlayerPrefs.txt"));
-			Assert.Contains("s|language|ru", save); // the language in use is kept
+			Assert.Contains("s|language|it", save); // the language in use is kept
 			Assert.Contains("i|musicVolume|5", save);
 			Assert.Equal(1f, BusVolume("bus:/MUSIC"), 3);
 		}
