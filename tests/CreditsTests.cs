@@ -65,13 +65,13 @@ namespace Tests
 			World.Run(3.6f);
 			Assert.Equal("event:/Music/opening_theme", titles.openingTheme.PlayingEvent);
 			var text = Text("OpeningCreditsText");
-			Assert.Equal("AT THE WHEEL\n<size=+18><b>Marco</b></size>", text.text);
+			Assert.Equal("AT THE WHEEL\n<size=+18><b>Lella</b></size>", text.text);
 			Assert.Equal(TextAlignmentOptions.Left, text.alignment);
 			Assert.Equal(200, titles.currentChar.transform.position.x);
 			Assert.Equal("bg1", titles.BG.material.GetTexture("_MainTex").name);
 			Assert.InRange(titles.BG.material.color.a, 0.01f, titles.BGfade);
 			World.Run(1.2f);
-			Assert.StartsWith("RIDING ALONG", text.text);
+			Assert.Equal("RIDING ALONG\n<size=+18><b>Olga</b></size>", text.text);
 			Assert.Equal(TextAlignmentOptions.Right, text.alignment);
 			Assert.Equal(-200, titles.currentChar.transform.position.x);
 			Assert.True(titles.currentChar.transform.localScale.x < 0);

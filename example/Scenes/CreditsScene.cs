@@ -12,9 +12,14 @@ namespace Example
 	{
 		public const string Name = "CREDITS";
 
-		// The characters of the title sequence, one per title key TITLE_1..TITLE_10; TITLE_11 is the logo.
+		// The game's characters in the title sequence, one per title key TITLE_1..TITLE_10 in the role the dialogue
+		// gives them (the driver, her passenger, an old friend, a stranger, the racer, the brother, then hitchhikers);
+		// TITLE_11 is the logo.
 		static readonly string[] CharacterNames =
-			{ "Marco", "Giulia", "Sandro", "Ines", "Bruno", "Carla", "Nino", "Teresa", "Aldo", "Vera", "" };
+		{
+			nameof(CHARACTERS.Lella), nameof(CHARACTERS.Olga), nameof(CHARACTERS.Angelo), nameof(CHARACTERS.Loic), nameof(CHARACTERS.Valerio),
+			nameof(CHARACTERS.Edoardo), nameof(CHARACTERS.Hippie), nameof(CHARACTERS.Duccio), nameof(CHARACTERS.Lorenza), nameof(CHARACTERS.Jacky), ""
+		};
 
 		public static void Build()
 		{
