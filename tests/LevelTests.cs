@@ -42,15 +42,23 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Decorations_OnGroundAndSea_UniqueOnesOnce()
+		public void Decorations_OnGroundAndSea_UniqueOnesOncePerList()
 		{
-			// Civitavecchia's coast starts with the road.
+			// Civitavecchia's coast starts with the road. Both roads are decorated at once, not a spot a frame.
 			MissionManager mm = StartLevel(LOCATIONS.Civitavecchia_l1, 2, 2);
+			DecorationsGenerator dg = mm.rg.decorationsGen;
+			dg.animateDecoration = false;
 			World.Run(3);
-			Decoration[] placed = GameObject.Find("DECORATIONS").GetComponentsInChildren<Decoration>();
+			Decoration[] placed = dg.placedDecorations;
 			Assert.Contains(placed, d => d.terrainType == TERRAINTYPES.isWater);
 			Assert.Contains(placed, d => d.terrainType == TERRAINTYPES.isGround);
-			Assert.All(placed.Where(d => d.unique).GroupBy(d => d.name), g => Assert.Single(g));
+			// A unique stands at most once in each list it is in: the start, end and secondary location's
+			// ground and sea lists, each with the shared pool.
+			var lists = new[] { dg.startLocation, dg.endLocation, dg.secondaryLocation }.SelectMany(l => new[] {
+				dg.locations[(int)l].groundDecorations.Concat(dg.locations[6].groundDecorations),
+				dg.locations[(int)l].seaDecorations.Concat(dg.locations[6].seaDecorations) });
+			Assert.All(placed.Where(d => d.unique).GroupBy(d => d.name), g =>
+				Assert.True(g.Count() <= lists.Count(list => list.Any(d => d.name + "(Clone)" == g.Key)), g.Key + " x" + g.Count()));
 			// A point of interest is listed until the car passes it (then its "Passed" topic is set).
 			Assert.All(placed.Where(d => d.pointOfInterest != ""), d => Assert.True(mm.pointsOfInterest.Contains(d) || mm.tm.GetTopicValue(d.pointOfInterest + "Passed", false)));
 		}

@@ -346,6 +346,7 @@ public class DecorationsGenerator : MonoBehaviour
                     pickedTypeArr = endDecorationsArray;
                 }
                 pickedType = pickedTypeArr[randomDecIndex];
+                pickFromPickedTypeArr = true;
 
                 if(skipUnique && pickedType.unique)
                 {
@@ -543,9 +544,9 @@ public class DecorationsGenerator : MonoBehaviour
                                 uniqueHeldL = pickedType;
                                 rowUniqueHeldL = row;
                             }
-                            // A held unique that has already been taken from its list is not
-                            // removed a second time, because pickFromPickedTypeArr was set to
-                            // false when it was taken.
+                            // pickFromPickedTypeArr is true when the unique was just drawn from
+                            // pickedTypeArr (the start or the end list), and false for a held
+                            // unique, which was removed when it was first held.
                             if(pickFromPickedTypeArr)
                             pickedTypeArr.RemoveAt(randomDecIndex);
                             Destroy(newDec);
