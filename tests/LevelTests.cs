@@ -89,7 +89,8 @@ namespace Tests
 		[Fact]
 		public void Traffic_SpawnsAheadMovesAlongItsLaneAndRespawnsAhead()
 		{
-			RoadGenerator rg = StartLevel().rg;
+			MissionManager mm = StartLevel();
+			RoadGenerator rg = mm.rg;
 			World.Run(1);
 			float player = rg.GetTrafficPosition(true, rg.primary_road_length);
 			Traffic car = rg.aiCars1a[0];
@@ -107,6 +108,14 @@ namespace Tests
 			oncoming.currentPathPercent = 0.001f;
 			World.Run(0.5f);
 			Assert.True(oncoming.currentPathPercent > rg.GetTrafficPosition(true, rg.primary_road_length));
+			// Near the road's end no traffic stands in the way for good: a player driven on from there reaches the end.
+			car driver = rg.playerCar;
+			RoadBlock nearEnd = rg.mainRoadBlocks[rg.primary_road_length - 20];
+			driver.transform.position = nearEnd.transform.TransformPoint(new Vector3(0.25f, 0, 0.5f));
+			driver.transform.rotation = nearEnd.transform.rotation;
+			driver.realDirection = driver.desiredDirection = nearEnd.transform.forward;
+			World.Run(15, "button Accelerate 15");
+			Assert.True(mm.endingDone, "stuck at block " + driver.currentRBIndex);
 		}
 
 		[Fact]

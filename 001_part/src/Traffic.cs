@@ -4,6 +4,7 @@ using UnityEngine;
 // lane's points from the road's start to its end, currentPathPercent is the place on them (0..1),
 // and the car moves percentsPerSecond per cent of the lane per second in direction (+1 toward the
 // end, -1 toward the start). It keeps ahead of the player and leaves the car to it once it is an AI car.
+// Near the road's end, with no room ahead of the player, a car driving toward the end leaves the road.
 public class Traffic : MonoBehaviour
 {
 	public car carSystem;
@@ -72,6 +73,13 @@ public class Traffic : MonoBehaviour
 			{
 				currentPathPercent = AheadOfPlayer();
 				placed = true;
+				// No room is left ahead of the player before the lane's end: a car driving toward
+				// the end leaves the road for good, the player's own car (driven as traffic) aside.
+				if (direction > 0 && currentPathPercent >= 1f && rg != null && carSystem != rg.playerCar)
+				{
+					gameObject.SetActive(false);
+					return;
+				}
 			}
 		}
 		currentPathPercent = Mathf.Clamp01(currentPathPercent);
