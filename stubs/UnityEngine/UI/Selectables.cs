@@ -25,7 +25,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { None = 0, Automatic = 3 }
         public Mode mode;
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
@@ -125,9 +125,6 @@ namespace UnityEngine.UI
         // Automatic navigation for panels laid out as columns: up and down select the previous or next active,
         // interactable, navigable selectable of the nearest CanvasGroup (else the parent), in hierarchy order; left
         // and right none.
-        public Selectable FindSelectableOnUp() => Neighbour(false);
-        public Selectable FindSelectableOnDown() => Neighbour(true);
-
         Selectable Neighbour(bool down)
         {
             CanvasGroup panel = GetComponentInParent<CanvasGroup>();
@@ -145,8 +142,8 @@ namespace UnityEngine.UI
 
         public virtual void OnMove(AxisEventData eventData)
         {
-            Selectable target = eventData.moveDir == MoveDirection.Up ? FindSelectableOnUp()
-                : eventData.moveDir == MoveDirection.Down ? FindSelectableOnDown() : null;
+            Selectable target = eventData.moveDir == MoveDirection.Up ? Neighbour(false)
+                : eventData.moveDir == MoveDirection.Down ? Neighbour(true) : null;
             if (target != null) eventData.selectedObject = target.gameObject;
         }
     }
