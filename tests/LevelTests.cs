@@ -109,13 +109,9 @@ namespace Tests
 			World.Run(0.5f);
 			Assert.True(oncoming.currentPathPercent > rg.GetTrafficPosition(true, rg.primary_road_length));
 			// Near the road's end no traffic stands in the way for good: a player driven on from there reaches the end.
-			car driver = rg.playerCar;
-			RoadBlock nearEnd = rg.mainRoadBlocks[rg.primary_road_length - 20];
-			driver.transform.position = nearEnd.transform.TransformPoint(new Vector3(0.25f, 0, 0.5f));
-			driver.transform.rotation = nearEnd.transform.rotation;
-			driver.realDirection = driver.desiredDirection = nearEnd.transform.forward;
+			World.PlaceOnBlock(mm, rg.primary_road_length - 20);
 			World.Run(15, "button Accelerate 15");
-			Assert.True(mm.endingDone, "stuck at block " + driver.currentRBIndex);
+			Assert.True(mm.endingDone, "stuck at block " + rg.playerCar.currentRBIndex);
 		}
 
 		[Fact]

@@ -37,15 +37,6 @@ namespace Tests
 			return v;
 		}
 
-		static void ParkBefore(MissionManager mm, RoadBlock stop, int blocks = 2)
-		{
-			car player = mm.rg.playerCar;
-			RoadBlock before = mm.rg.mainRoadBlocks[stop.blockIndex - blocks];
-			player.transform.position = before.transform.TransformPoint(new Vector3(0.25f, 0, 0.5f));
-			player.transform.rotation = before.transform.rotation;
-			player.realDirection = player.desiredDirection = before.transform.forward;
-		}
-
 		[Fact]
 		public void Conversation_OptionsPickedByCountdownAreSaidAndAnswered()
 		{
@@ -84,7 +75,7 @@ namespace Tests
 			MissionManager mm = Start();
 			RoadBlock stop = mm.stopBlocks.Single(b => b.stopTopic == "hitch1");
 			float volume = MusicVolume();
-			ParkBefore(mm, stop);
+			World.PlaceOnBlock(mm, stop.blockIndex - 2);
 			World.Run(4.5f);
 			Assert.Same(stop, mm.rg.playerCar.stoppedAtBlock);
 			Assert.True(mm.tm.GetTopicValue("hitch1Stop", false));
@@ -101,7 +92,7 @@ namespace Tests
 			// "Drive!" sets "bankGo" and releases the car.
 			mm = Start(LOCATIONS.Civitavecchia_l1, 4, 6);
 			stop = mm.stopBlocks.Single(b => b.stopTopic == "bank");
-			ParkBefore(mm, stop, 20);
+			World.PlaceOnBlock(mm, stop.blockIndex - 20);
 			World.Run(43f);
 			Assert.Equal("Drive! Drive now!", Flat(mm.ds.dialogueRight[0]));
 			Assert.True(mm.tm.GetTopicValue("bankStop", false) && mm.tm.GetTopicValue("bankGo", false));
@@ -147,7 +138,7 @@ namespace Tests
 			World.Start("LEVEL", folder);
 			MissionManager mm = UnityEngine.Object.FindObjectOfType<MissionManager>();
 			Assert.True(mm.ds.tutorial && MissionManager.challenge == 0 && PaletteManager.isNightTime);
-			ParkBefore(mm, mm.stopBlocks.Single(b => b.stopTopic == "disco"));
+			World.PlaceOnBlock(mm, mm.stopBlocks.Single(b => b.stopTopic == "disco").blockIndex - 2);
 			World.Run(11f, "button Accelerate 11");
 			Assert.Equal("CREDITS", SceneManager.GetActiveScene().name);
 			Assert.True(TitleSequenceManager.showTitles && !Credits.showCredits);

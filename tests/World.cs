@@ -55,6 +55,16 @@ namespace Tests
 			return UnityEngine.Object.FindObjectOfType<MissionManager>();
 		}
 
+		/// <summary>Puts the player's car on a block of the main road, in the right lane, heading along the road.</summary>
+		public static void PlaceOnBlock(MissionManager mm, int blockIndex)
+		{
+			car player = mm.rg.playerCar;
+			Transform block = mm.rg.mainRoadBlocks[blockIndex].transform;
+			player.transform.position = block.TransformPoint(new Vector3(0.25f, 0, 0.5f));
+			player.transform.rotation = block.rotation;
+			player.realDirection = player.desiredDirection = block.forward;
+		}
+
 		public static void Run(float seconds, params string[] events)
 		{
 			var script = new Script();
