@@ -131,12 +131,13 @@ public class WikiLoader : MonoBehaviour {
 	private string clearTags(string text) {
 		string info = text;
 
-		// Removes each span from a '<' to the first '>'.
+		// Removes each span from a '<' to the first '>' after it; a '<' with no '>' after it is kept.
 		int tag_start = info.IndexOf("<");
 		string before;
 		string after;
 		while (tag_start >= 0) {
-			int tag_end = info.IndexOf(">");
+			int tag_end = info.IndexOf(">", tag_start);
+			if (tag_end < 0) break;
 			before = info.Substring(0, tag_start);
 			after = info.Substring(tag_end+1, info.Length - tag_end - 1);
 			info = before + after;
