@@ -202,6 +202,11 @@ namespace Tests
 			Assert.False(wiki.content.gameObject.activeSelf);
 			Assert.Equal("Button_Wheelspedia", Selected);
 			Assert.True(Menu.Extra_canvasGroup.interactable);
+			// Its close actions ran once: a later hide (the debug panel's) leaves the closed extras as they are.
+			Play(1, "key Escape");
+			Assert.True(Shown(Menu.MainMenu_canvasGroup) && !Menu.Extra_canvasGroup.interactable);
+			wiki.BackToMenu();
+			Assert.False(Menu.Extra_canvasGroup.interactable);
 		}
 
 		[Fact]
@@ -252,6 +257,30 @@ namespace Tests
 			World.Run(1.2f);
 			Assert.Equal(2, SelectCar.selectedCar);
 			Assert.True(picker.CanChangeSelection(-1));
+		}
+
+		[Fact]
+		public void AMoveButtonWithoutALayoutGroupShowsItsArrowsOnlyWhileSelected()
+		{
+			World.Start("MAINMENU");
+			World.Run(0.1f);
+			GameObject plain = Example.Build.Ui("Button_Plain", Menu.MainMenu_canvasGroup.transform, typeof(Image), typeof(Button), typeof(ButtonSelector));
+			plain.GetComponent<ButtonSelector>().moveButton = true;
+			TMPro.TextMeshProUGUI text = Example.Build.Text("Text", plain.transform, "Plain");
+			var log = new System.Collections.Generic.List<string>();
+			Action<string> console = Host.Log;
+			Host.Log = log.Add;
+			try
+			{
+				EventSystem.current.SetSelectedGameObject(plain);
+				World.Run(0.1f);
+				Assert.Equal("<  Plain  >", text.text);
+				EventSystem.current.SetSelectedGameObject(GameObject.Find("Button_NewGame"));
+				World.Run(0.1f);
+			}
+			finally { Host.Log = console; }
+			Assert.Equal("Plain", text.text);
+			Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
 		}
 	}
 }

@@ -68,7 +68,8 @@ public class ButtonSelector : MonoBehaviour
 					{
 						// Left-aligned labels drop their left padding while arrowed;
 						// startingPadding brings it back on deselect.
-						horizontalLayoutGroup.padding.left = 0;
+						if(horizontalLayoutGroup != null)
+							horizontalLayoutGroup.padding.left = 0;
 					}
 				}
 			}
@@ -79,7 +80,8 @@ public class ButtonSelector : MonoBehaviour
 					// The arrows are stripped rather than oldText being restored, so a value
 					// changed while selected is kept.
 					text.text = text.text.Replace("<  ", "").Replace("  >", "");
-					horizontalLayoutGroup.padding.left = startingPadding;
+					if(horizontalLayoutGroup != null)
+						horizontalLayoutGroup.padding.left = startingPadding;
 				}
 			}
 		}

@@ -147,7 +147,7 @@ public partial class Wheelspedia : MonoBehaviour
                 }
             if (GUI.Button (new Rect (25, 400, 100, 20), "Change Language"))
                 {
-                currentLanguageIndex += 1;
+                currentLanguageIndex = (currentLanguageIndex + 1) % WheelspediaLang.Length;
                 UpdateLabels ();
                 }
 			}
@@ -219,6 +219,8 @@ public partial class Wheelspedia : MonoBehaviour
 			// DynamicInvoke because the field is typed as Delegate; the callback from Show takes
 			// no arguments.
 			closeCallback.DynamicInvoke();
+			// Run once: a later hide does not repeat the close actions.
+			closeCallback = null;
 			}
 		canvas.alpha = 0f;
 		canvas.interactable = false;
@@ -395,7 +397,7 @@ public partial class Wheelspedia : MonoBehaviour
         {
 		if(Application.isEditor && Input.GetKeyDown(KeyCode.L))
 			{
-			currentLanguageIndex += 1;
+			currentLanguageIndex = (currentLanguageIndex + 1) % WheelspediaLang.Length;
 			UpdateLabels();
 			}
 		if(Application.isEditor && Input.GetKeyDown(KeyCode.R))
@@ -409,10 +411,8 @@ public partial class Wheelspedia : MonoBehaviour
             AddTopic ("");
             }
 
-		// GetKey fires every frame while Escape is held, so BackToMenu and its callback can run
-		// more than once.
 		// Mended: only while shown; hidden, Escape cleared the menu's selection (previousSelection) on every press.
-		if(Input.GetKey(KeyCode.Escape) && canvas.interactable)
+		if(Input.GetKeyDown(KeyCode.Escape) && canvas.interactable)
             {
             BackToMenu();
             }
