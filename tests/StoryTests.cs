@@ -48,6 +48,10 @@ namespace Tests
 			Assert.Equal(3, options.Select(o => o.GetLinecode()).Where(c => !string.IsNullOrEmpty(c)).Distinct().Count());
 			Assert.True(ds.optionDEF.textObject.enabled && !ds.optionTOP.textObject.enabled);
 			Assert.Equal(18, ds.optionDEF.textObject.fontSize);
+			// A line given again to the shown option replaces the one it holds.
+			DialogueOption def = ds.optionDEF;
+			def.UpdateLine(def.GetLinecode(), def.GetLine(), def.GetPriority());
+			Assert.Equal(def.GetLine(), Flat(def.textObject));
 			// Up selects the top option and restarts the countdown, whose bar shrinks.
 			World.Run(0.2f, "key UpArrow");
 			Assert.True(ds.optionTOP.textObject.enabled && !ds.optionDEF.textObject.enabled);

@@ -73,6 +73,8 @@ public class DialogueOption : MonoBehaviour
     public virtual void TypewriterEffect(string textToType)
     {
         stopType = false;
+        // Typing starts over, so a line typed before is not kept in front of this one.
+        stringBuilder.Remove(0, stringBuilder.Length);
 
         // Helper counter that defines when to cut off to new line
         int characterCount = 0;
