@@ -138,9 +138,9 @@ public class splash : MonoBehaviour
 
 	public virtual void Update()
 	{
-		// A press skips the intro from any state except loading. The check runs before the switch,
+		// A press skips the intro, from any state before loading. The check runs before the switch,
 		// so the new loading state applies in this same frame.
-		if (m_startStatus != StartStatus.loading){
+		if (m_startStatus < StartStatus.loading){
 			if (linkToControllerManager.PressedCrossButton() || Input.GetMouseButtonDown(0)){
 				time = 0;
 				m_startStatus = StartStatus.loading;
