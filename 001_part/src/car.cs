@@ -614,7 +614,10 @@ public partial class car : MonoBehaviour
 		}
 		if (!aiCar)
 		{
-			engineSound.Play();
+			if (!engineSound.IsPlaying())
+			{
+				engineSound.Play();
+			}
 			engineSound.SetParameter("speed", currentSpeed / topSpeed);
 		}
 	}
@@ -954,9 +957,11 @@ public partial class car : MonoBehaviour
 			{
 				currentSpeed = 0f;
 			}
-			// A new ramp is started on every frame of the crash loop. Each ramp coroutine keeps
-			// running, so several can be active together.
-			StartCoroutine(IncreaseSpeed());
+			// A ramp is started when none is running, so at most one is active during the crash.
+			if (!increasingSpeed)
+			{
+				StartCoroutine(IncreaseSpeed());
+			}
 			yield return null;
 		}
 		collisionNow = false;
@@ -1022,9 +1027,8 @@ public partial class car : MonoBehaviour
 			}
 			else if ((bool)(UnityEngine.Object)currentRoadBlock)
 			{
-				// This feeds a world position to TransformPoint, and the sign of the result picks
-				// the swerve side.
-				num = (int)Mathf.Sign(currentRoadBlock.transform.TransformPoint(base.transform.position).x);
+				// The sign of the car's position across the block picks the swerve side.
+				num = (int)Mathf.Sign(currentRoadBlock.transform.InverseTransformPoint(base.transform.position).x);
 			}
 			desiredDirection = Quaternion.Euler(new Vector3(0f, Time.deltaTime * currentTurnSpeed * (float)num, 0f)) * desiredDirection;
 			ApplyGrip();
