@@ -38,8 +38,8 @@ public class ButtonManager : MonoBehaviour, IPointerClickHandler, ISubmitHandler
 	public void OnSubmit(BaseEventData eventData)
 	{
 		// Options are dispatched by GameObject name, so renaming a button silently stops it
-		// changing its option. Unlike OnPointerClick, this does not match the Value buttons,
-		// Overscan or Button_Page.
+		// changing its option. Unlike OnPointerClick, this does not match the Value buttons or
+		// Overscan, which has no handler in the menu manager.
 		if (name.Equals("Button_Language"))
 			menuManager.SendMessage("Options_LanguageMove",1);
 		else if (name.Equals("Button_MusicVolume"))
@@ -60,6 +60,8 @@ public class ButtonManager : MonoBehaviour, IPointerClickHandler, ISubmitHandler
             menuManager.SendMessage("Options_FullscreenMove",1);
         else if (name.Equals("Button_Vibration"))
             menuManager.SendMessage("Options_VibrationMove",1); // MorePrefs
+        else if (name.Equals("Button_Page"))
+            menuManager.SendMessage("HowToPlay_PageMove", 1); // How to play
 
         // Sound confirmation of event
         menuManager.SendMessage("Sound_ConfirmButton");

@@ -408,9 +408,8 @@ public class MainMenuManager : MonoBehaviour
             }
         }
         
-        // After the fallbacks above, startFrom is never None here, so this branch is not reached.
-        // Intro has no branch of its own and leaves the toggles as they are.
-        if(startFrom == StartFrom.None)
+        // After the fallbacks above, startFrom is never None here; Intro turns its own toggle on.
+        if(startFrom == StartFrom.Intro)
         {
             StartGame_StartFromIntroToggle.isOn = true;
             StartGame_StartFromRomaToggle.isOn = false;

@@ -121,7 +121,8 @@ public class MovieCapture : MonoBehaviour
         {
             cameras[i].targetTexture = rt;
 
-            screenShot = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
+            if (screenShot == null)
+                screenShot = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
 
             cameras[i].Render();
 
@@ -137,6 +138,7 @@ public class MovieCapture : MonoBehaviour
 
         // encode for file  
         byte[] bytes = screenShot.EncodeToPNG();
+        UnityEngine.Object.Destroy(screenShot);
 
         string filename = MovieCapture.ScreenShotName(resWidth, resHeight);
 
