@@ -10,7 +10,7 @@ public class IconManager : MonoBehaviour
     public Sprite GetIcon(string name_icon)
     {
         IndexOf(name_icon);
-        return xboxIcons[icon];
+        return icon >= 0 ? xboxIcons[icon] : null;
     }
 
     void IndexOf(string name_icon)

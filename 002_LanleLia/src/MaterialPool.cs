@@ -21,11 +21,16 @@ public class MaterialPool : MonoBehaviour
 		{
 			Material result = cachedMaterials[texture.name];
 			// Cached materials are shared. Non-scenic calls turn emission off on the shared
-			// instance, and scenic calls never turn it back on.
+			// instance, and scenic calls turn it back on.
 			if (!scenicMode)
 			{
 				result.SetColor("_EmissionColor", Color.black);
 				result.DisableKeyword("_EMISSION");
+			}
+			else
+			{
+				result.SetColor("_EmissionColor", emissionColor);
+				result.EnableKeyword("_EMISSION");
 			}
 			return result;
 		}

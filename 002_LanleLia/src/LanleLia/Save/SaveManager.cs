@@ -52,7 +52,7 @@ namespace LanleLia.Save
 		{
 			save_status = SaveManager.SaveManagerStatus.Saving;
 			
-			DateTime local = DateTime.Now + TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+			DateTime local = DateTime.Now;
 			long local_date = local.Ticks;
 			SaveMap.SetLong("Slot" + slotChoosed + "_Ticks", local_date);
 			
@@ -70,6 +70,9 @@ namespace LanleLia.Save
 			}
 			streamWriter.Write(data);
 			streamWriter.Close();
+			// A plain save replaces an encrypted one, which Load would otherwise read first.
+			if (!SaveManager.securityModeEnabled)
+				File.Delete(SaveManager.secureFileName);
 			
 			save_status = SaveManager.SaveManagerStatus.None;
 		}
@@ -84,7 +87,16 @@ namespace LanleLia.Save
 				reader = new StreamReader(SaveManager.secureFileName);
 				
 				SaveManager.wasEncrypted = true;
-				SaveMap.serializedInput = Decrypt(reader.ReadToEnd());
+				try
+				{
+					SaveMap.serializedInput = Decrypt(reader.ReadToEnd());
+				}
+				catch
+				{
+					reader.Close();
+					save_status = SaveManager.SaveManagerStatus.None;
+					throw;
+				}
 			}
 			else
 			{
