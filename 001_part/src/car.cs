@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using FMODUnity;
 using LanleLia.Controller;
 using LanleLia.Save;
@@ -209,7 +208,7 @@ public partial class car : MonoBehaviour
 		realDirection = Vector3.forward;
 		desiredDirection = Vector3.forward;
 		CarSetup();
-		if ((bool)aiCar)
+		if (aiCar)
 		{
 			SwitchToAI();
 		}
@@ -222,8 +221,8 @@ public partial class car : MonoBehaviour
 
 	public virtual void Start()
 	{
-		linkToControllerManager = (ControllerManager)(object)GameObject.Find("LanleLiaManager").GetComponent(typeof(ControllerManager));
-		linkToValronexInput = (ValroNexInput)(object)GameObject.Find("LanleLiaManager").GetComponent(typeof(ValroNexInput));
+		linkToControllerManager = (ControllerManager)GameObject.Find("LanleLiaManager").GetComponent(typeof(ControllerManager));
+		linkToValronexInput = (ValroNexInput)GameObject.Find("LanleLiaManager").GetComponent(typeof(ValroNexInput));
 		mouseSensitivity = SaveMap.GetFloat("MouseSensitivity", 1f);
 	}
 
@@ -282,33 +281,33 @@ public partial class car : MonoBehaviour
 	public virtual void SetCollisionPoints(BoxCollider thisCarCollider)
 	{
 		Vector3 center = thisCarCollider.center;
-		Vector3 vector = thisCarCollider.size * 0.5f;
+		Vector3 halfSize = thisCarCollider.size * 0.5f;
 		for (int i = 0; i < 8; i++)
 		{
-			Vector3 vector2 = vector;
+			Vector3 corner = halfSize;
 			// Bits 0, 1 and 2 of i pick the sign on x, y and z, so the eight markers are the
 			// collider's corners. Index 0 is (+,+,+), 4 is (+,+,-), 5 is (-,+,-) and 7 is (-,-,-).
-			vector2.Scale(new Vector3(((i & 1) == 0) ? 1 : (-1), ((i & 2) == 0) ? 1 : (-1), ((i & 4) == 0) ? 1 : (-1)));
-			Vector3 vector3 = center + vector2;
+			corner.Scale(new Vector3(((i & 1) == 0) ? 1 : (-1), ((i & 2) == 0) ? 1 : (-1), ((i & 4) == 0) ? 1 : (-1)));
+			Vector3 cornerPosition = center + corner;
 			// Only the parent's x scale is applied, so the markers assume a uniform scale on the
 			// parent.
-			markers[i] = vector3 * thisCarCollider.transform.parent.localScale.x;
+			markers[i] = cornerPosition * thisCarCollider.transform.parent.localScale.x;
 		}
-		Vector3 vector4 = thisCarCollider.transform.parent.localPosition + thisCarCollider.transform.localPosition;
+		Vector3 offset = thisCarCollider.transform.parent.localPosition + thisCarCollider.transform.localPosition;
 		// Point 0 is the front-centre of the box at a height of 0.5. Points 1 to 4 are the four
 		// corners. GetTrack casts its road ray from point 0 and casts collision rays from points 0
 		// to 4.
-		collisionPoints[0].localPosition = new Vector3(0f, 0.5f, markers[0].z) + vector4;
-		collisionPoints[1].localPosition = new Vector3(markers[7].x, 0.5f, markers[0].z) + vector4;
-		collisionPoints[2].localPosition = new Vector3(markers[4].x, 0.5f, markers[0].z) + vector4;
-		collisionPoints[3].localPosition = new Vector3(markers[4].x, 0.5f, markers[5].z) + vector4;
-		collisionPoints[4].localPosition = new Vector3(markers[7].x, 0.5f, markers[5].z) + vector4;
+		collisionPoints[0].localPosition = new Vector3(0f, 0.5f, markers[0].z) + offset;
+		collisionPoints[1].localPosition = new Vector3(markers[7].x, 0.5f, markers[0].z) + offset;
+		collisionPoints[2].localPosition = new Vector3(markers[4].x, 0.5f, markers[0].z) + offset;
+		collisionPoints[3].localPosition = new Vector3(markers[4].x, 0.5f, markers[5].z) + offset;
+		collisionPoints[4].localPosition = new Vector3(markers[7].x, 0.5f, markers[5].z) + offset;
 		// This scales the already-offset positions, not only the box extents. A car whose parent
 		// sits away from its origin has its probes pushed outward as well. AI cars use 1.5 so they
 		// react sooner than the player at 1.1.
 		for (int j = 0; j < collisionPoints.Length; j++)
 		{
-			if ((bool)aiCar)
+			if (aiCar)
 			{
 				collisionPoints[j].localPosition = Vector3.Scale(collisionPoints[j].localPosition, new Vector3(1.5f, 1.5f, 1.5f));
 			}
@@ -408,7 +407,6 @@ public partial class car : MonoBehaviour
 			Gizmos.color = Color.yellow;
 			if (markers != null && markers.Length > i)
 			{
-				_ = markers[i];
 				Gizmos.DrawSphere(markers[i], 0.01f);
 			}
 			if (i < collisionPoints.Length)
@@ -426,11 +424,11 @@ public partial class car : MonoBehaviour
 			StartCoroutine(IncreaseSpeed());
 			autostart = false;
 		}
-		if ((bool)(UnityEngine.Object)currentRoadBlock)
+		if (currentRoadBlock)
 		{
 			currentRBIndex = currentRoadBlock.blockIndex;
 		}
-		if ((bool)aiCar)
+		if (aiCar)
 		{
 			GetTrack();
 			ManageAI();
@@ -445,15 +443,15 @@ public partial class car : MonoBehaviour
 				disabledCarInput = true;
 				StartCoroutine(StopForCutscene(3f));
 			}
-			if ((bool)rg.mm.endingDone)
+			if (rg.mm.endingDone)
 			{
 				base.enabled = false;
 				return;
 			}
 		}
-		else if ((bool)trafficCar)
+		else if (trafficCar)
 		{
-			if ((bool)selectingCar)
+			if (selectingCar)
 			{
 				ParticleSystem.EmissionModule emission = dust.emission;
 				emission.rate = new ParticleSystem.MinMaxCurve(0f);
@@ -467,11 +465,11 @@ public partial class car : MonoBehaviour
 		{
 			// The "disco" stop always parks the car. Other stops only park it when accelerate is
 			// not held.
-			if ((bool)(UnityEngine.Object)currentRoadBlock && (bool)currentRoadBlock.isStop && currentRoadBlock.stopTopic == "disco" && !stoppingCar)
+			if (currentRoadBlock && currentRoadBlock.isStop && currentRoadBlock.stopTopic == "disco" && !stoppingCar)
 			{
 				StartCoroutine(StopCar(currentRoadBlock));
 			}
-			if ((bool)(UnityEngine.Object)currentRoadBlock && (bool)currentRoadBlock.isStop && !linkToValronexInput.PressedAccelerate())
+			if (currentRoadBlock && currentRoadBlock.isStop && !linkToValronexInput.PressedAccelerate())
 			{
 				if (!currentRoadBlock.isStraight)
 				{
@@ -491,7 +489,7 @@ public partial class car : MonoBehaviour
 				}
 				Go();
 				RotateGFX();
-				if (!rg.mm.inChallenge && MissionManager.challenge == 5)
+				if (!rg.mm.inChallenge && MissionManager.challenge == (int)CHALLENGES.C5_TailCar)
 				{
 					ChallengeTraffic();
 				}
@@ -523,7 +521,7 @@ public partial class car : MonoBehaviour
 		}
 		if (linkToValronexInput.TriggeredAccelerate())
 		{
-			if (SelectCar.selectedCar == 12)
+			if (SelectCar.selectedCar == (int)CARS.Police)
 			{
 				sirenSound.Play();
 			}
@@ -534,16 +532,16 @@ public partial class car : MonoBehaviour
 			sirenSound.Stop();
 			StartCoroutine(DecreaseSpeed());
 		}
-		float num = 2.5f;
+		float maxMouseSteer = 2.5f;
 		float steer = linkToValronexInput.GetSteer();
-		if ((double)Input.GetAxis("Mouse X") != 0.0 && (!GameClass.scenicMode || !linkToValronexInput.GetScenicModeButton()))
+		if (Input.GetAxis("Mouse X") != 0f && (!GameClass.scenicMode || !linkToValronexInput.GetScenicModeButton()))
 		{
-			float num2 = Mathf.Clamp(Input.GetAxis("Mouse X") * mouseSensitivity, 0f - num, num);
-			desiredDirection = Quaternion.Euler(new Vector3(0f, Time.deltaTime * currentTurnSpeed * num2, 0f)) * desiredDirection;
+			float mouseSteer = Mathf.Clamp(Input.GetAxis("Mouse X") * mouseSensitivity, -maxMouseSteer, maxMouseSteer);
+			desiredDirection = Quaternion.Euler(new Vector3(0f, Time.deltaTime * currentTurnSpeed * mouseSteer, 0f)) * desiredDirection;
 			ApplyGrip();
 			notGameAchievement = false;
 		}
-		else if ((double)steer != 0.0 && (!GameClass.scenicMode || !linkToValronexInput.GetScenicModeButton()))
+		else if (steer != 0f && (!GameClass.scenicMode || !linkToValronexInput.GetScenicModeButton()))
 		{
 			desiredDirection = Quaternion.Euler(new Vector3(0f, Time.deltaTime * currentTurnSpeed * steer, 0f)) * desiredDirection;
 			ApplyGrip();
@@ -562,7 +560,7 @@ public partial class car : MonoBehaviour
 		{
 			StartCoroutine(IncreaseSpeed());
 		}
-		if ((bool)this)
+		if (this)
 		{
 			SnapToTrack();
 			AlignToDirection();
@@ -588,24 +586,24 @@ public partial class car : MonoBehaviour
 			engineTrafficSound.SetParameter("speed", currentSpeed / topSpeed);
 			return;
 		}
-		float num = Vector3.Angle(desiredDirection, realDirection);
+		float slipAngle = Vector3.Angle(desiredDirection, realDirection);
 		// Dust only starts once the slip angle passes dustAngle, and it scales up to 1000 at 90
 		// degrees and top speed. For example, with dustAngle 10, a 50 degree slip and half top
 		// speed, 1000*40/80*0.5 gives 250.
-		float num2 = 1000f * (num - (float)dustAngle) / (float)(90 - dustAngle) * currentSpeed / topSpeed;
-		if (num2 > 0f && !stoppingCar)
+		float dustRate = 1000f * (slipAngle - dustAngle) / (90 - dustAngle) * currentSpeed / topSpeed;
+		if (dustRate > 0f && !stoppingCar)
 		{
 			if (!PaletteManager.isNightTime)
 			{
-				emission.rate = new ParticleSystem.MinMaxCurve(num2);
+				emission.rate = new ParticleSystem.MinMaxCurve(dustRate);
 			}
 			if (!breaksSound.IsPlaying() && !aiCar)
 			{
 				breaksSound.Play();
 			}
 			// The brake load runs from 0 at no slip to 1 at 90 degrees.
-			float value = Mathf.Abs(num / 90f);
-			breaksSound.SetParameter("load", value);
+			float brakeLoad = Mathf.Abs(slipAngle / 90f);
+			breaksSound.SetParameter("load", brakeLoad);
 		}
 		else
 		{
@@ -624,26 +622,26 @@ public partial class car : MonoBehaviour
 
 	public virtual void RotateGFX()
 	{
-		Quaternion quaternion = Quaternion.LookRotation(desiredDirection);
-		SteerWheels(base.transform.rotation, quaternion);
-		base.transform.rotation = quaternion;
+		Quaternion newRotation = Quaternion.LookRotation(desiredDirection);
+		SteerWheels(base.transform.rotation, newRotation);
+		base.transform.rotation = newRotation;
 	}
 
 	public virtual void SteerWheels(Quaternion rotationA, Quaternion rotationB)
 	{
-		Vector3 vector = rotationA * Vector3.forward;
-		Vector3 vector2 = rotationB * Vector3.forward;
+		Vector3 fromForward = rotationA * Vector3.forward;
+		Vector3 toForward = rotationB * Vector3.forward;
 		// 57.29578 is the number of degrees in one radian. The yaw is read from the forward vector
 		// so that pitch and roll do not affect it.
-		float num = Mathf.Atan2(vector.x, vector.z) * 57.29578f;
-		float num2 = Mathf.Atan2(vector2.x, vector2.z) * 57.29578f;
+		float fromYaw = Mathf.Atan2(fromForward.x, fromForward.z) * 57.29578f;
+		float toYaw = Mathf.Atan2(toForward.x, toForward.z) * 57.29578f;
 		// The frame's change in heading is multiplied by 10 to get a visible wheel angle. Turning
 		// is then limited to 120 degrees per second so the wheels ease back to straight.
-		float y = 10f * Mathf.DeltaAngle(num, num2);
+		float wheelAngle = 10f * Mathf.DeltaAngle(fromYaw, toYaw);
 		float maxDegreesDelta = 120f * Time.deltaTime;
 		for (int i = 0; i < frontWheels.Length; i++)
 		{
-			frontWheels[i].localRotation = Quaternion.RotateTowards(frontWheels[i].localRotation, Quaternion.Euler(0f, y, 0f), maxDegreesDelta);
+			frontWheels[i].localRotation = Quaternion.RotateTowards(frontWheels[i].localRotation, Quaternion.Euler(0f, wheelAngle, 0f), maxDegreesDelta);
 		}
 	}
 
@@ -664,40 +662,40 @@ public partial class car : MonoBehaviour
 
 	public virtual void SnapToTrack()
 	{
-		Vector3 vector = default(Vector3);
+		Vector3 targetDirection = default(Vector3);
 		// The AI, or a player who is not accelerating, is pulled toward the nearest middle point's
 		// heading. A player holding accelerate is only aligned on straight blocks. On curves the
-		// vector stays zero and realDirection is left unchanged.
-		if ((bool)aiCar || !linkToValronexInput.PressedAccelerate())
+		// target direction stays zero and realDirection is left unchanged.
+		if (aiCar || !linkToValronexInput.PressedAccelerate())
 		{
-			float num = float.PositiveInfinity;
+			float nearestDistance = float.PositiveInfinity;
 			for (int i = 0; i < currentTrackPoints.Length; i++)
 			{
-				Transform transform = currentTrackPoints[i];
+				Transform trackPoint = currentTrackPoints[i];
 				// The candidate is tested by its distance from a point one unit ahead of the car.
 				// The stored best distance, however, is measured from the car's origin, so the two
 				// distances differ.
-				if (Vector3.Distance(base.transform.TransformPoint(new Vector3(0f, 0f, 1f)), transform.position) < num)
+				if (Vector3.Distance(base.transform.TransformPoint(new Vector3(0f, 0f, 1f)), trackPoint.position) < nearestDistance)
 				{
-					num = Vector3.Distance(base.transform.position, transform.position);
-					vector = Quaternion.Euler(0f, transform.eulerAngles.y, 0f) * new Vector3(0f, 0f, 1f);
+					nearestDistance = Vector3.Distance(base.transform.position, trackPoint.position);
+					targetDirection = Quaternion.Euler(0f, trackPoint.eulerAngles.y, 0f) * new Vector3(0f, 0f, 1f);
 				}
 			}
 		}
-		else if ((bool)(UnityEngine.Object)currentTrack && (bool)(UnityEngine.Object)currentRoadBlock && currentRoadBlock.isStraight)
+		else if (currentTrack && currentRoadBlock && currentRoadBlock.isStraight)
 		{
-			vector = Quaternion.Euler(0f, currentTrack.transform.eulerAngles.y, 0f) * new Vector3(0f, 0f, 1f);
+			targetDirection = Quaternion.Euler(0f, currentTrack.transform.eulerAngles.y, 0f) * new Vector3(0f, 0f, 1f);
 		}
-		float b = 0f;
+		float pullRate = 0f;
 		// The pull rate depends on speed. On straight blocks it uses a fixed divisor of 2, which
 		// overrides turnSpeedFactor.
-		b = currentSpeed / turnSpeedFactor;
-		if ((bool)(UnityEngine.Object)currentTrack && (bool)(UnityEngine.Object)currentRoadBlock && currentRoadBlock.isStraight)
+		pullRate = currentSpeed / turnSpeedFactor;
+		if (currentTrack && currentRoadBlock && currentRoadBlock.isStraight)
 		{
-			b = currentSpeed / 2f;
+			pullRate = currentSpeed / 2f;
 		}
-		realDirection = Vector3.RotateTowards(realDirection, vector, b * Time.deltaTime, 0f);
-		Debug.DrawLine(base.transform.position, base.transform.position + vector, Color.blue);
+		realDirection = Vector3.RotateTowards(realDirection, targetDirection, pullRate * Time.deltaTime, 0f);
+		Debug.DrawLine(base.transform.position, base.transform.position + targetDirection, Color.blue);
 	}
 
 	public virtual void ApplyGrip()
@@ -817,10 +815,10 @@ public partial class car : MonoBehaviour
 				{
 					continue;
 				}
-				if (!hornSound.IsPlaying() && !aiCar && MissionManager.challenge != 8)
+				if (!hornSound.IsPlaying() && !aiCar && MissionManager.challenge != (int)CHALLENGES.C8_BigRace)
 				{
 					hornSound.Stop();
-					if (SelectCar.selectedCar == 1)
+					if (SelectCar.selectedCar == (int)CARS.LANCIA_BETA_MONTECARLO)
 					{
 						// Only car 1 can draw the last horn. Every other car picks from all the
 						// horns except the last one.
@@ -833,8 +831,8 @@ public partial class car : MonoBehaviour
 					hornSound.Lookup();
 					hornSound.Play();
 				}
-				car component = hitInfo.collider.transform.parent.parent.gameObject.GetComponent<car>();
-				if (component.aiCar || component.trafficCar)
+				car hitCar = hitInfo.collider.transform.parent.parent.gameObject.GetComponent<car>();
+				if (hitCar.aiCar || hitCar.trafficCar)
 				{
 					otherCarHit = false;
 				}
@@ -842,12 +840,12 @@ public partial class car : MonoBehaviour
 				{
 					otherCarHit = true;
 				}
-				bool trafficCar = component.trafficCar;
-				CheckTerroristCollision(component);
-				StartCoroutine(SolveCollision(collisionPoints[hitTries], isCar: true, hitTries, trafficCar, otherCarHit, component.transform));
+				bool hitIsTrafficCar = hitCar.trafficCar;
+				CheckTerroristCollision(hitCar);
+				StartCoroutine(SolveCollision(collisionPoints[hitTries], isCar: true, hitTries, hitIsTrafficCar, otherCarHit, hitCar.transform));
 				break;
 			}
-			else if ((bool)(UnityEngine.Object)currentTrack)
+			else if (currentTrack)
 			{
 				StartCoroutine(SolveCollision(collisionPoints[hitTries], isCar: false, hitTries, trafficCar: false, withPlayer: false, null));
 				break;
@@ -887,26 +885,22 @@ public partial class car : MonoBehaviour
 		int index;
 		while (currentTrack == null)
 		{
-			float num = float.PositiveInfinity;
-			Vector3 vector = Vector3.zero;
-			_ = Vector3.zero;
-			Vector3 vector2 = Vector3.zero;
-			_ = Quaternion.identity;
-			bool flag = false;
-			bool flag2 = false;
+			float nearestDistance = float.PositiveInfinity;
+			Vector3 aimPoint = Vector3.zero;
+			Vector3 pointRight = Vector3.zero;
+			bool rightOfTrackPoint = false;
+			bool rightOfOtherCar = false;
 			for (index = 0; index < currentTrackPoints.Length; index++)
 			{
-				if (Vector3.Distance(base.transform.TransformPoint(new Vector3(0f, 0f, 1f)), currentTrackPoints[index].position) < num)
+				if (Vector3.Distance(base.transform.TransformPoint(new Vector3(0f, 0f, 1f)), currentTrackPoints[index].position) < nearestDistance)
 				{
-					num = Vector3.Distance(base.transform.position, currentTrackPoints[index].position);
-					vector = currentTrackPoints[index].position;
-					_ = currentTrackPoints[index].forward;
-					vector2 = currentTrackPoints[index].right;
-					_ = currentTrackPoints[index].rotation;
-					flag = currentTrackPoints[index].InverseTransformPoint(base.transform.position).x > 0f;
+					nearestDistance = Vector3.Distance(base.transform.position, currentTrackPoints[index].position);
+					aimPoint = currentTrackPoints[index].position;
+					pointRight = currentTrackPoints[index].right;
+					rightOfTrackPoint = currentTrackPoints[index].InverseTransformPoint(base.transform.position).x > 0f;
 					if (isCar && !trafficCar)
 					{
-						flag2 = otherCar.InverseTransformPoint(base.transform.position).x > 0f;
+						rightOfOtherCar = otherCar.InverseTransformPoint(base.transform.position).x > 0f;
 					}
 				}
 			}
@@ -915,26 +909,26 @@ public partial class car : MonoBehaviour
 			// when both sides match and 0.15 when they differ.
 			if (isCar && !trafficCar)
 			{
-				if (flag2 && flag)
+				if (rightOfOtherCar && rightOfTrackPoint)
 				{
-					vector += vector2 * 0.25f;
+					aimPoint += pointRight * 0.25f;
 				}
-				if (!flag2 && flag)
+				if (!rightOfOtherCar && rightOfTrackPoint)
 				{
-					vector -= vector2 * 0.15f;
+					aimPoint -= pointRight * 0.15f;
 				}
-				if (flag2 && !flag)
+				if (rightOfOtherCar && !rightOfTrackPoint)
 				{
-					vector += vector2 * 0.15f;
+					aimPoint += pointRight * 0.15f;
 				}
-				if (!flag2 && !flag)
+				if (!rightOfOtherCar && !rightOfTrackPoint)
 				{
-					vector -= vector2 * 0.25f;
+					aimPoint -= pointRight * 0.25f;
 				}
 			}
-			Vector3 normalized = Vector3.Normalize(vector - base.transform.position);
+			Vector3 normalized = Vector3.Normalize(aimPoint - base.transform.position);
 			realDirection = Vector3.RotateTowards(realDirection, normalized, 50f * Time.deltaTime, 0f);
-			if ((bool)aiCar)
+			if (aiCar)
 			{
 				if (withPlayer && (collisionPointIndex == 1 || collisionPointIndex == 2))
 				{
@@ -1019,18 +1013,18 @@ public partial class car : MonoBehaviour
 		if (Physics.Raycast(ray, out hitInfo, 3f, carsLayerMask.value) && hitInfo.collider != null)
 		{
 			result = true;
-			car component = hitInfo.collider.transform.parent.parent.gameObject.GetComponent<car>();
-			int num = 0;
-			if ((bool)component.trafficCar)
+			car carAhead = hitInfo.collider.transform.parent.parent.gameObject.GetComponent<car>();
+			int swerveSide = 0;
+			if (carAhead.trafficCar)
 			{
-				num = -1 * component.trafficScript.direction;
+				swerveSide = -1 * carAhead.trafficScript.direction;
 			}
-			else if ((bool)(UnityEngine.Object)currentRoadBlock)
+			else if (currentRoadBlock)
 			{
 				// The sign of the car's position across the block picks the swerve side.
-				num = (int)Mathf.Sign(currentRoadBlock.transform.InverseTransformPoint(base.transform.position).x);
+				swerveSide = (int)Mathf.Sign(currentRoadBlock.transform.InverseTransformPoint(base.transform.position).x);
 			}
-			desiredDirection = Quaternion.Euler(new Vector3(0f, Time.deltaTime * currentTurnSpeed * (float)num, 0f)) * desiredDirection;
+			desiredDirection = Quaternion.Euler(new Vector3(0f, Time.deltaTime * currentTurnSpeed * swerveSide, 0f)) * desiredDirection;
 			ApplyGrip();
 		}
 		return result;
@@ -1062,7 +1056,7 @@ public partial class car : MonoBehaviour
 		}
 		doorSound.Play();
 		stoppedAtBlock = stopBlock;
-		while ((bool)stoppedAtBlock)
+		while (stoppedAtBlock)
 		{
 			yield return null;
 		}
