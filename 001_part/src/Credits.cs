@@ -139,12 +139,12 @@ public class Credits : MonoBehaviour
 	/// </summary>
 	public virtual void ShowAchievements()
 	{
-		int num = 0;
+		int unlockedCount = 0;
 		for (int i = 0; i < 25; i++)
 		{
 			if (SaveMap.GetBool("achievement" + i))
 			{
-				num++;
+				unlockedCount++;
 				achievementsObj[i].SetActive(value: true);
 			}
 			else
@@ -156,10 +156,10 @@ public class Credits : MonoBehaviour
 
 	public virtual IEnumerator Start()
 	{
-		GameObject gameObject = GameObject.Find("LanleLiaManager");
-		linkToControllerManager = (ControllerManager)gameObject.GetComponent(typeof(ControllerManager));
-		linkToValronexInput = (ValroNexInput)gameObject.GetComponent(typeof(ValroNexInput));
-		TrophyManager trophyManager = (TrophyManager)gameObject.GetComponent("TrophyManager");
+		GameObject lanleLiaManager = GameObject.Find("LanleLiaManager");
+		linkToControllerManager = (ControllerManager)lanleLiaManager.GetComponent(typeof(ControllerManager));
+		linkToValronexInput = (ValroNexInput)lanleLiaManager.GetComponent(typeof(ValroNexInput));
+		TrophyManager trophyManager = (TrophyManager)lanleLiaManager.GetComponent("TrophyManager");
 		textmanager = TextManager.GetInstance();
 		if (textmanager.needSpecialFont())
 		{
@@ -182,33 +182,33 @@ public class Credits : MonoBehaviour
 		// A negative selection means no car was chosen, so car 2 is used for the unlocks below.
 		if (SelectCar.selectedCar < 0)
 		{
-			SelectCar.selectedCar = 2;
+			SelectCar.selectedCar = (int)CARS.Citroen2cv;
 		}
-		float num = 0f;
+		float completionSeconds = 0f;
 		if (debugTime < 0)
 		{
-			num = Mathf.Floor(MissionManager.completionTime);
+			completionSeconds = Mathf.Floor(MissionManager.completionTime);
 		}
 		else if (Debug.isDebugBuild)
 		{
-			num = debugTime;
+			completionSeconds = debugTime;
 		}
 		// Completion time in whole seconds split into minutes and seconds, e.g. 905 gives "15:05".
-		string text = Mathf.Floor(num / 60f).ToString("00");
-		string text2 = (num % 60f).ToString("00");
-		Debug.Log("COMPLETION TIME " + text + ":" + text2);
-		int num2 = 0;
+		string minutes = Mathf.Floor(completionSeconds / 60f).ToString("00");
+		string seconds = (completionSeconds % 60f).ToString("00");
+		Debug.Log("COMPLETION TIME " + minutes + ":" + seconds);
+		int endingIndex = 0;
 		if (debugEnding < 0)
 		{
-			num2 = MissionManager.selectedEnding;
+			endingIndex = MissionManager.selectedEnding;
 		}
 		else if (Debug.isDebugBuild)
 		{
-			num2 = debugEnding;
+			endingIndex = debugEnding;
 		}
 		// The current ending is written before the count so a first-time ending counts toward the
 		// total.
-		SaveMap.SetInt("ending" + num2, 1);
+		SaveMap.SetInt("ending" + endingIndex, 1);
 		for (int j = 1; j < MissionManager.ENDINGS_NUM + 1; j++)
 		{
 			if (SaveMap.GetInt("ending" + j, 0) > 0)
@@ -218,16 +218,16 @@ public class Credits : MonoBehaviour
 		}
 		SaveMap.SetInt("completedEndings", completedEndings);
 		UnityEngine.Object.FindObjectOfType<ValroNexEpicManager>().SetStat("ENDINGS", completedEndings);
-		endingText.text = textmanager.GetText("ENDING_X").Replace("[xxx]", $"{ending[num2]} [{completedEndings}/16]");
+		endingText.text = textmanager.GetText("ENDING_X").Replace("[xxx]", $"{ending[endingIndex]} [{completedEndings}/16]");
 		// Car 12 is not unlocked by finishing with it; it is unlocked only by reaching 10 endings
 		// below.
-		if (SelectCar.selectedCar != 12)
+		if (SelectCar.selectedCar != (int)CARS.Police)
 		{
 			SaveMap.SetString(Enum.GetName(typeof(CARS), SelectCar.selectedCar), "unlocked");
 			SaveMap.SetInt("LastUsedCar", SelectCar.selectedCar);
 		}
 		trophyManager.UnlockTrophy(1);
-		trophyManager.UnlockTrophy(num2 + 1);
+		trophyManager.UnlockTrophy(endingIndex + 1);
 		if (completedEndings == MissionManager.ENDINGS_NUM)
 		{
 			trophyManager.UnlockTrophy(21);
@@ -238,22 +238,22 @@ public class Credits : MonoBehaviour
 			SaveMap.SetString("Police", "unlocked");
 			// This overwrites the last used car set above, so after 10 endings car 12 becomes the
 			// default.
-			SaveMap.SetInt("LastUsedCar", 12);
+			SaveMap.SetInt("LastUsedCar", (int)CARS.Police);
 		}
-		int num3 = 0;
+		int unlockedCars = 0;
 		// Counts the 13 CARS values 0..12; the trophy needs every one unlocked.
 		for (int k = 0; k < 13; k++)
 		{
 			if (SaveMap.GetString(Enum.GetName(typeof(CARS), k), "locked") == "unlocked")
 			{
-				num3++;
+				unlockedCars++;
 			}
 		}
-		if (num3 == 13)
+		if (unlockedCars == 13)
 		{
 			trophyManager.UnlockTrophy(19);
 		}
-		UnityEngine.Object.FindObjectOfType<ValroNexEpicManager>().SetStat("CARS", num3);
+		UnityEngine.Object.FindObjectOfType<ValroNexEpicManager>().SetStat("CARS", unlockedCars);
 		if (car.notGameAchievement)
 		{
 			trophyManager.UnlockTrophy(22);
@@ -263,21 +263,21 @@ public class Credits : MonoBehaviour
 			trophyManager.UnlockTrophy(23);
 		}
 		// Whole minutes, so any run under 15:00 qualifies and 15:00 itself does not.
-		if (Mathf.Floor(num / 60f) < 15f)
+		if (Mathf.Floor(completionSeconds / 60f) < 15f)
 		{
-			Debug.Log("game finished in " + Mathf.Floor(num / 60f) + " min");
+			Debug.Log("game finished in " + Mathf.Floor(completionSeconds / 60f) + " min");
 			trophyManager.UnlockTrophy(24);
 		}
 		// Saving happens before the credits wait, so progress is kept even if the player never
 		// leaves the screen.
-		gameObject.GetComponent<SaveManager>().Save();
+		lanleLiaManager.GetComponent<SaveManager>().Save();
 		creditsText.text = textmanager.GetCredits();
-		int num4 = 0;
+		int hitchhikers = 0;
 		for (int l = 0; l < 6; l++)
 		{
 			if (SaveMap.GetBool("hitch" + (l + 1), false))
 			{
-				num4++;
+				hitchhikers++;
 			}
 		}
 		ShowAchievements();
@@ -318,13 +318,13 @@ public class Credits : MonoBehaviour
 		creditsTheme.Play();
 		creditsTheme.SetTimelinePosition(3000);
 		float scrollSpeed = 0.3f;
-		float num = 60f;
-		float y = canvasCredits.anchoredPosition.y;
-		int num2 = creditsText.text.Split("\n"[0]).Length;
+		float scrollLength = 60f;
+		float startY = canvasCredits.anchoredPosition.y;
+		int lineCount = creditsText.text.Split("\n"[0]).Length;
 		// Scroll length scales with line count, e.g. 300 lines gives 100 units, or 88 with the
 		// special font.
-		num = (float)(num2 / 3) * scaleFactor;
-		while (scrollT < num)
+		scrollLength = (lineCount / 3) * scaleFactor;
+		while (scrollT < scrollLength)
 		{
 			scrollT += Time.deltaTime * scrollSpeed;
 			// Fast-forward is ignored during the first unit so a held accelerate does not rush the
@@ -333,10 +333,10 @@ public class Credits : MonoBehaviour
 			{
 				scrollT += 5f * Time.deltaTime;
 			}
-			// scrollT reaches num only at the end, so the panel lands exactly at num * 49.
-			float y2 = Mathf.Lerp(y, num * 49f, scrollT / num);
+			// scrollT reaches scrollLength only at the end, so the panel lands exactly at
+			// scrollLength * 49.
 			Vector2 anchoredPosition = canvasCredits.anchoredPosition;
-			anchoredPosition.y = y2;
+			anchoredPosition.y = Mathf.Lerp(startY, scrollLength * 49f, scrollT / scrollLength);
 			canvasCredits.anchoredPosition = anchoredPosition;
 			yield return null;
 		}
@@ -372,9 +372,9 @@ public class Credits : MonoBehaviour
 
 	public virtual void FadeText()
 	{
-		float num = Mathf.PingPong(Time.time, 1f);
+		float alpha = Mathf.PingPong(Time.time, 1f);
 		Color color = endingText.color;
-		color.a = num;
+		color.a = alpha;
 		endingText.color = color;
 	}
 
@@ -384,32 +384,28 @@ public class Credits : MonoBehaviour
 		float duration = 15f;
 		float fadeTime = 2f;
 		float maxOpacity = 0.3f;
-		int num = UnityEngine.Random.Range(0, cards.Length);
+		int cardIndex = UnityEngine.Random.Range(0, cards.Length);
 		// Card height follows scroll progress so successive cards appear at different heights.
-		float y = -scrollT;
 		Vector3 position = BGgfx.transform.position;
-		position.y = y;
+		position.y = -scrollT;
 		BGgfx.transform.position = position;
-		float x = UnityEngine.Random.Range(-150f, 150f);
 		Vector3 position2 = BGgfx.transform.position;
-		position2.x = x;
+		position2.x = UnityEngine.Random.Range(-150f, 150f);
 		BGgfx.transform.position = position2;
 		// Only cards with index above 5 may be mirrored horizontally.
-		if (UnityEngine.Random.value > 0.5f && num > 5)
+		if (UnityEngine.Random.value > 0.5f && cardIndex > 5)
 		{
-			float x2 = 0f - scaleX;
 			Vector3 localScale = BGgfx.transform.localScale;
-			localScale.x = x2;
+			localScale.x = -scaleX;
 			BGgfx.transform.localScale = localScale;
 		}
 		else
 		{
-			float x3 = scaleX;
-			Vector3 localScale2 = BGgfx.transform.localScale;
-			localScale2.x = x3;
-			BGgfx.transform.localScale = localScale2;
+			Vector3 localScale = BGgfx.transform.localScale;
+			localScale.x = scaleX;
+			BGgfx.transform.localScale = localScale;
 		}
-		BGgfx.material.SetTexture("_DetailAlbedoMap", cards[num]);
+		BGgfx.material.SetTexture("_DetailAlbedoMap", cards[cardIndex]);
 		Color mainColor = new Color(UnityEngine.Random.Range(0.5f, 1f), UnityEngine.Random.Range(0.5f, 1f), UnityEngine.Random.Range(0.5f, 1f));
 		mainColor.a = 0f;
 		while (t < duration)
