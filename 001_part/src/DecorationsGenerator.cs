@@ -169,7 +169,7 @@ public class DecorationsGenerator : MonoBehaviour
                 int decorationBlocksize = 2;
                 // In challenge 8, the last four points never get left-side decorations, and row 0
                 // gets none on either side.
-                if (MissionManager.challenge == 8 && j > roadMPoints.Length - 5) //Viareggio
+                if (MissionManager.challenge == (int)CHALLENGES.C8_BigRace && j > roadMPoints.Length - 5) //Viareggio
                 {
                     left = true;
                     if (i == 0)
@@ -637,7 +637,7 @@ public class DecorationsGenerator : MonoBehaviour
             placedDecorationsArray.Add(newDec.GetComponent<Decoration>());
             // In challenge 8, decorations whose name starts with "viareggioDeco" are spawned and
             // registered but start inactive.
-            if (MissionManager.challenge == 8 && newDec.name.StartsWith("viareggioDeco")) // VIAREGGIO
+            if (MissionManager.challenge == (int)CHALLENGES.C8_BigRace && newDec.name.StartsWith("viareggioDeco")) // VIAREGGIO
             {
                 newDec.SetActive(false);
             }

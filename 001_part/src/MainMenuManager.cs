@@ -219,8 +219,8 @@ public class MainMenuManager : MonoBehaviour
     {
         if (GameObject.Find("LanleLiaManager") == null)
         {
-            GameObject gMbm = (GameObject) Instantiate(lanleLiaManagerPrefab);
-            gMbm.name = "LanleLiaManager";
+            GameObject lanleLiaManager = Instantiate(lanleLiaManagerPrefab);
+            lanleLiaManager.name = "LanleLiaManager";
         }
         
         wheelspedia = (Wheelspedia) GameObject.Find("Wheelspedia").GetComponent(typeof(Wheelspedia));
@@ -266,7 +266,7 @@ public class MainMenuManager : MonoBehaviour
         MissionManager.selectedScene = 1;
         MissionManager.nextLevel = true;
         MissionManager.startLocation = LOCATIONS.Rome_l0;
-        MissionManager.challenge = 1;
+        MissionManager.challenge = (int)CHALLENGES.C1_Dialogue;
         MissionManager.selectedEnding = 0;
         
         PaletteManager.isNightTime = false;
@@ -1457,7 +1457,7 @@ public class MainMenuManager : MonoBehaviour
         {
             eventSys.SetSelectedGameObject(StartGame_startGameButtonText.transform.parent.gameObject);     
             startFrom = StartFrom.Intro;
-            GameClass.startFrom = 0;
+            GameClass.startFrom = (int)StartFrom.Intro;
             
             Sound_confirm.Play();
         }
@@ -1469,7 +1469,7 @@ public class MainMenuManager : MonoBehaviour
         {
             eventSys.SetSelectedGameObject(StartGame_startGameButtonText.transform.parent.gameObject);     
             startFrom = StartFrom.Roma;
-            GameClass.startFrom = 1;
+            GameClass.startFrom = (int)StartFrom.Roma;
             
             Sound_confirm.Play();
         }
@@ -1481,7 +1481,7 @@ public class MainMenuManager : MonoBehaviour
         {
             eventSys.SetSelectedGameObject(StartGame_startGameButtonText.transform.parent.gameObject);     
             startFrom = StartFrom.Civitavecchia;
-            GameClass.startFrom = 2;
+            GameClass.startFrom = (int)StartFrom.Civitavecchia;
             
             Sound_confirm.Play();
         }
@@ -1493,7 +1493,7 @@ public class MainMenuManager : MonoBehaviour
         {
             eventSys.SetSelectedGameObject(StartGame_startGameButtonText.transform.parent.gameObject);     
             startFrom = StartFrom.Bracciano;
-            GameClass.startFrom = 3;
+            GameClass.startFrom = (int)StartFrom.Bracciano;
             
             Sound_confirm.Play();
         }

@@ -229,7 +229,7 @@ public class MissionManager : MonoBehaviour
 			ds.linecodeManager.m_gTopicManager.SetTopicTo("tutorial", true);
             ds.linecodeManager.m_gTopicManager.SetTopicTo("S7End", true);
 			ds.tutorial = true;
-            challenge = 0;
+            challenge = (int)CHALLENGES.C0_Tutorial;
 
 			// Set after the per-location seed so the tutorial always gets its own fixed layout.
 			rg.seed = tutorialSeed; // set seed for tutorial level generation
@@ -326,11 +326,11 @@ public class MissionManager : MonoBehaviour
 		int tmp = UnityEngine.Random.seed;
 		UnityEngine.Random.seed = DateTime.Now.Millisecond;
 		playRadio = true;
-		if (challenge == 0) {
+		if (challenge == (int)CHALLENGES.C0_Tutorial) {
 			currentMusic = -1;
 			playRadio = false;
 		}
-		else if (challenge == 1) {
+		else if (challenge == (int)CHALLENGES.C1_Dialogue) {
 			currentNews = -1;
 			// Random.Range with ints excludes the max, so with six tracks this picks 0 to 4 and
 			// never the last track as the first one.
@@ -809,18 +809,18 @@ public class MissionManager : MonoBehaviour
 		playerTraffic.rg = rg;
 
 		//metto il traffico apposto nella strada di Bracciano
-		float FindElementAtCurrentPointBracciano = rg.GetTrafficPosition(true, rg.primary_road_length);
+		float playerPathPercent = rg.GetTrafficPosition(true, rg.primary_road_length);
 		// The traffic start point is clamped to at least 80% of the path so the post-arrest drive
 		// is short.
-		if (FindElementAtCurrentPointBracciano < 0.8f)
+		if (playerPathPercent < 0.8f)
 		{
-			FindElementAtCurrentPointBracciano = 0.8f;
+			playerPathPercent = 0.8f;
 		}
 
 		// remove moving decorations or they will crash random traffic
 		rg.decorationsGen.animateDecoration = false;
 
-		playerTraffic.currentPathPercent = FindElementAtCurrentPointBracciano;
+		playerTraffic.currentPathPercent = playerPathPercent;
 
 		policeChallenge.arrestDone = true;
 
@@ -885,7 +885,7 @@ public class MissionManager : MonoBehaviour
 
     public virtual IEnumerator CheckHospital(RoadBlock newStop)
     {
-        if (challenge == 9 && newStop.stopTopic == "hospital")
+        if (challenge == (int)CHALLENGES.C9_HospitalStop && newStop.stopTopic == "hospital")
         {
             ospitalChallenge.hospitalStop = newStop;
 
@@ -955,7 +955,7 @@ public class MissionManager : MonoBehaviour
 		if(playAmbience)
 		{
 			// check if we are in the tutorial level, play rome night then
-			if (challenge == 0) {
+			if (challenge == (int)CHALLENGES.C0_Tutorial) {
 				if (!ambienceRomeNight.IsPlaying())
 				{
 					ambienceRomeNight.Play();
@@ -981,7 +981,7 @@ public class MissionManager : MonoBehaviour
 				else
 				{
 					// play rome day during teh first level, village for other levels
-					if (challenge == 1)
+					if (challenge == (int)CHALLENGES.C1_Dialogue)
 					{
 						if (!ambienceRomeDay.IsPlaying()) {
 							ambienceRomeDay.Play();

@@ -219,7 +219,7 @@ public class RoadGenerator : MonoBehaviour
         // challenge value.
         thisChallengeStops = challengeStops[MissionManager.challenge].stops;
 
-        if (MissionManager.challenge == 9 && mm.ds.linecodeManager.m_gTopicManager.GetTopicValue("helpSiena") == true)
+        if (MissionManager.challenge == (int)CHALLENGES.C9_HospitalStop && mm.ds.linecodeManager.m_gTopicManager.GetTopicValue("helpSiena") == true)
         {
             thisChallengeStops[1] = straight_road;
         }
@@ -298,7 +298,7 @@ public class RoadGenerator : MonoBehaviour
         GameObject trafficParent = new GameObject("TRAFFIC");
 
         // Challenge 8 runs without traffic.
-        if (MissionManager.challenge != 8)
+        if (MissionManager.challenge != (int)CHALLENGES.C8_BigRace)
         {
             StartCoroutine(SetAllTraffic(trafficParent.transform));
         }

@@ -171,7 +171,7 @@ public class dialogueSystem : MonoBehaviour
 			HidePassenger();
 		}
 
-		if (MissionManager.challenge == 8)
+		if (MissionManager.challenge == (int)CHALLENGES.C8_BigRace)
 		{
 			selTopicDelay = 15;
 		}
@@ -797,7 +797,7 @@ public class dialogueSystem : MonoBehaviour
 				// The random roll is scaled by 1 at minSpeed up to 1.5 at topSpeed. A roll of 3 at
 				// a speed halfway between gives 3 * 1.25 = 3.75 seconds, which becomes 7.5 in
 				// challenges 3 and 8.
-				if (MissionManager.challenge == 3 || MissionManager.challenge == 8)
+				if (MissionManager.challenge == (int)CHALLENGES.C3_RaceDuel || MissionManager.challenge == (int)CHALLENGES.C8_BigRace)
 				{
 					changedTopicDelay *= 2;
 				}
@@ -996,7 +996,7 @@ public class dialogueSystem : MonoBehaviour
 				changedTopicDelay = Random.Range(changedTopicMinDelay, changedTopicMaxDelay) * (1 + ((carReference.currentSpeed - carReference.minSpeed) / (2 * (carReference.topSpeed - carReference.minSpeed))));
 
 
-				if (MissionManager.challenge == 3 || MissionManager.challenge == 8)
+				if (MissionManager.challenge == (int)CHALLENGES.C3_RaceDuel || MissionManager.challenge == (int)CHALLENGES.C8_BigRace)
 				{
 					changedTopicDelay *= 2;
 				}
