@@ -72,7 +72,7 @@ public class Decoration : MonoBehaviour
             {
                 // Later calls pick from the supplied value so the same decoration can be rebuilt
                 // identically.
-                texture2D = decorationTextures[Mathf.FloorToInt(randomValue * (float)decorationTextures.Length)];
+                texture2D = decorationTextures[Mathf.FloorToInt(randomValue * decorationTextures.Length)];
             }
             renderer = decorationMeshes[0].GetComponent<Renderer>();
             renderer.sharedMaterial = MaterialPool.getMaterial(texture2D, renderer.material, false);
@@ -85,7 +85,7 @@ public class Decoration : MonoBehaviour
             }
             else
             {
-                texture2D = decorationTextures[Mathf.FloorToInt(randomValue * (float)decorationTextures.Length)];
+                texture2D = decorationTextures[Mathf.FloorToInt(randomValue * decorationTextures.Length)];
             }
             renderer = decorationMeshes[1].GetComponent<Renderer>();
             // The last flag is true only in scenic mode during daytime.
@@ -103,15 +103,15 @@ public class Decoration : MonoBehaviour
             }
             else
             {
-                decorationMeshes[alternateColorMeshIndex].material = alternateColorMaterials[Mathf.FloorToInt(randomValue * (float)alternateColorMaterials.Length)];
+                decorationMeshes[alternateColorMeshIndex].material = alternateColorMaterials[Mathf.FloorToInt(randomValue * alternateColorMaterials.Length)];
             }
         }
         if (PaletteManager.isNightTime)
         {
-            Light componentInChildren = GetComponentInChildren<Light>();
-            if (componentInChildren != null)
+            Light nightLight = GetComponentInChildren<Light>();
+            if (nightLight != null)
             {
-                componentInChildren.enabled = true;
+                nightLight.enabled = true;
             }
         }
         initialized = true;
@@ -121,7 +121,7 @@ public class Decoration : MonoBehaviour
     {
         if (initialized)
         {
-            if (GameClass.scenicMode && (bool)billTransform)
+            if (GameClass.scenicMode && billTransform)
             {
                 billTransform.rotation = Camera.main.transform.rotation;
             }

@@ -81,7 +81,7 @@ public class DialogueOption : MonoBehaviour
         bool firstWord = false;
 
         // Split line into char
-        foreach (char i in textToType.ToCharArray())
+        foreach (char letter in textToType.ToCharArray())
         {
 
             if (stopType)
@@ -93,7 +93,7 @@ public class DialogueOption : MonoBehaviour
             // If we fill half the maximum length, we cut at the 'next' occurring ' ' (Space) to make a new line.
             if (characterCount > (textToType.Length * (1f / 2f)) && characterCount > 10 && dialogueSystem.bigText == 1) //bigtext defined in dialogue manager.
             {
-                if (i == ' ')
+                if (letter == ' ')
                 {
                     stringBuilder.Append('\n');
                     characterCount = 0;
@@ -101,7 +101,7 @@ public class DialogueOption : MonoBehaviour
                 }
                 else
                 {
-                    stringBuilder.Append(i);
+                    stringBuilder.Append(letter);
                 }
             }
             else
@@ -109,15 +109,15 @@ public class DialogueOption : MonoBehaviour
                 // A '?', '!' or ':' directly after the break is kept on the previous line. The
                 // newline is swapped for a space, and setting the count to 50 lets the next space
                 // break again.
-                if (firstWord && characterCount == 1 && (i == '?' || i == '!' || i == ':'))
+                if (firstWord && characterCount == 1 && (letter == '?' || letter == '!' || letter == ':'))
                 {
                     stringBuilder.Remove(stringBuilder.Length - 1, 1);
-                    stringBuilder.Append(' ' + i.ToString());
+                    stringBuilder.Append(' ' + letter.ToString());
                     characterCount = 50;
                 }
                 else
                 {
-                    stringBuilder.Append(i);
+                    stringBuilder.Append(letter);
                 }
             }
 

@@ -10,7 +10,7 @@ public static class GameClass
 	public static bool fullscreen;
 	// A TextManager language code.
 	public static string language = "en";
-	public static int lastUsedCar = 2;
+	public static int lastUsedCar = (int)CARS.Citroen2cv;
 	// Steps 0..5.
 	public static int musicVolume = 5;
 	public static int sfxVolume = 5;
@@ -33,7 +33,7 @@ public static class GameClass
 	{
 		fullscreen = SaveMap.GetBool("fullscreen", false);
 		language = SaveMap.GetString("language", "en");
-		lastUsedCar = SaveMap.GetInt("LastUsedCar", 2);
+		lastUsedCar = SaveMap.GetInt("LastUsedCar", (int)CARS.Citroen2cv);
 		musicVolume = SaveMap.GetInt("musicVolume", 5);
 		sfxVolume = SaveMap.GetInt("sfxVolume", 5);
 		quality = SaveMap.GetInt("quality", 1);

@@ -140,14 +140,14 @@ public class NewCameraFollow : MonoBehaviour
             if (linkToValronexInput.GetScenicModeButton())
             {
                 float upDown = Input.GetAxis("Mouse Y"); // up / down
-                float leftRint = Input.GetAxis("Mouse X");   // it's mouse
+                float leftRight = Input.GetAxis("Mouse X");   // it's mouse
 				
-				if(leftRint != 0 || upDown != 0 ) // if the mouse is moving
+				if(leftRight != 0 || upDown != 0 ) // if the mouse is moving
                 {
                     mouseMoved = true;
                 }
 				rotX += upDown;
-				rotY += leftRint;
+				rotY += leftRight;
 				
 				// Euler angles above 180 are kept in the 340..393 band and the others in -20..33.
 				// Both bands cover roughly the same pitch range, just written with or without the
@@ -171,8 +171,8 @@ public class NewCameraFollow : MonoBehaviour
             else
             {
                 // if we are using the axis
-				rotX += (float)linkToValronexInput.GetScenicModeYAxis();	// up / down
-				rotY += (float)linkToValronexInput.GetScenicModeXAxis();
+				rotX += linkToValronexInput.GetScenicModeYAxis();	// up / down
+				rotY += linkToValronexInput.GetScenicModeXAxis();
 				
 				if(rotX > 180){
 					rotX = Mathf.Clamp( rotX, 340, 393);

@@ -19,8 +19,6 @@ public class Options : MonoBehaviour
 
     public virtual void Awake()
     {
-        string GPU = SystemInfo.graphicsDeviceVendor.ToLower();
-
         // Quality levels above 1 turn Kuwahara off.
         if (QualitySettings.GetQualityLevel() > 1)
         {

@@ -103,9 +103,8 @@ public class PaletteManager : MonoBehaviour
         // whenever black-and-white is on.
         if (blackWhiteMode && !_1978Mode)
         {
-            foreach (postVHSPro fisding in guiCamera.GetComponents(typeof(postVHSPro)))
+            foreach (postVHSPro fx in guiCamera.GetComponents(typeof(postVHSPro)))
             {
-                postVHSPro fx = (postVHSPro)fisding;
                 if (!fx.fisheyeOn)
                 {
                     fx.enabled = true;
@@ -118,9 +117,8 @@ public class PaletteManager : MonoBehaviour
         if (_1978Mode && !blackWhiteMode)
         {
 
-            foreach (postVHSPro fishe in guiCamera.GetComponents(typeof(postVHSPro)))
+            foreach (postVHSPro fx in guiCamera.GetComponents(typeof(postVHSPro)))
             {
-                postVHSPro fx = (postVHSPro)fishe;
                 if (fx.fisheyeOn)
                 {
                     fx.enabled = true;
@@ -131,9 +129,8 @@ public class PaletteManager : MonoBehaviour
         if (_1978Mode && blackWhiteMode)
         {
 
-            foreach (postVHSPro fishe in guiCamera.GetComponents(typeof(postVHSPro)))
+            foreach (postVHSPro fx in guiCamera.GetComponents(typeof(postVHSPro)))
             {
-                postVHSPro fx = (postVHSPro)fishe;
                 if (fx.fisheyeOn)
                 {
                     fx.enabled = true;

@@ -36,7 +36,7 @@ public class SelectCar : MonoBehaviour
 		cars.Clear();
 		for (int i = 0; i <= (int)CARS.Police; i++)
 		{
-			if (i == 2 || SaveMap.GetString(Enum.GetName(typeof(CARS), i), "locked") == "unlocked")
+			if (i == (int)CARS.Citroen2cv || SaveMap.GetString(Enum.GetName(typeof(CARS), i), "locked") == "unlocked")
 			{
 				cars.Add(i);
 			}
@@ -45,7 +45,7 @@ public class SelectCar : MonoBehaviour
 
 	public virtual void SetSelecterCar(int carIndex)
 	{
-		selectedCar = cars.Contains(carIndex) ? carIndex : 2;
+		selectedCar = cars.Contains(carIndex) ? carIndex : (int)CARS.Citroen2cv;
 		colorIndex = 0;
 		ShowCar();
 	}

@@ -103,7 +103,7 @@ public class TitleSequenceManager : MonoBehaviour
 
 		// One instance is reused for every entry. Each pass only swaps its textures and restarts
 		// its animation.
-		currentChar = (GameObject)Instantiate(character, new Vector3(charPositionX, 0, 0), Quaternion.identity);
+		currentChar = Instantiate(character, new Vector3(charPositionX, 0, 0), Quaternion.identity);
 		currentAnim = currentChar.GetComponent<titleSeqAnimation>();
 		
 		// Zeroed so the first entry starts without a pause. It is restored after the first pass.
@@ -125,18 +125,18 @@ public class TitleSequenceManager : MonoBehaviour
 				if(right)
 				{
 					currentChar.transform.localScale = new Vector3(charLocalScaleX, charLocalScaleY, 1);
-					currentChar.transform.position = currentChar.transform.position.SetX((float)charPositionX);
+					currentChar.transform.position = currentChar.transform.position.SetX(charPositionX);
 				}
 				else
 				{
 					currentChar.transform.localScale = new Vector3(-charLocalScaleX, charLocalScaleY, 1); // fliped
-					currentChar.transform.position = currentChar.transform.position.SetX((float)-charPositionX);
+					currentChar.transform.position = currentChar.transform.position.SetX(-charPositionX);
 				}
 			}
 			else // for the child logo
 			{
 				currentChar.transform.localScale = new Vector3(charLocalScaleX, charLocalScaleY, 1);
-				currentChar.transform.position = currentChar.transform.position.SetX((float)0);
+				currentChar.transform.position = currentChar.transform.position.SetX(0f);
 			}
 
 			currentAnim.maskTexture = charsProperties[i].maskTexture;

@@ -88,7 +88,7 @@ public partial class Wheelspedia : MonoBehaviour
         // Create category buttons
         for (WheelspediaEntryType type = WheelspediaEntryType.All; type < WheelspediaEntryType.Enemy; type++)
             {
-			GameObject button = (GameObject)UnityEngine.Object.Instantiate(buttonPrefab, Vector3.zero, Quaternion.identity);
+			GameObject button = UnityEngine.Object.Instantiate(buttonPrefab, Vector3.zero, Quaternion.identity);
 			button.transform.SetParent(categoriesParent, false);
 			// The button name is the enum name, which CategoryPressed passes to FilterBy and
 			// UpdateLabels uses as a text key.
@@ -99,7 +99,7 @@ public partial class Wheelspedia : MonoBehaviour
         //Create definition buttons
         for (int index = 0; index < Database.Count; index++)
             {
-            GameObject button = (GameObject)UnityEngine.Object.Instantiate(buttonPrefab, Vector3.zero, Quaternion.identity);
+            GameObject button = UnityEngine.Object.Instantiate(buttonPrefab, Vector3.zero, Quaternion.identity);
             button.transform.SetParent(titleScrollView.content, false);
             // The index as name is how FilterBy, UpdateLabels and TitlePressed find the entry for
             // this button.
@@ -257,7 +257,7 @@ public partial class Wheelspedia : MonoBehaviour
 			// Title buttons are named by their Database index in Awake, so the name parses back to
 			// the entry.
 			int definitionIndex = int.Parse(titlePanels.name);
-			// Mended: includeInactive, as FilterBy above has hidden the locked titles (their lookups gave null).
+			// includeInactive, as FilterBy above has hidden the locked titles.
 			titlePanels.GetComponentInChildren(typeof(TextMeshProUGUI), true).GetComponent<TMP_Text>().text = GetTitle(definitionIndex);
 			if (TextManager.GetInstance().needSpecialFont())
 				{
@@ -411,7 +411,7 @@ public partial class Wheelspedia : MonoBehaviour
             AddTopic ("");
             }
 
-		// Mended: only while shown; hidden, Escape cleared the menu's selection (previousSelection) on every press.
+		// Only while shown, so that Escape elsewhere in the menu leaves its selection (previousSelection) alone.
 		if(Input.GetKeyDown(KeyCode.Escape) && canvas.interactable)
             {
             BackToMenu();
@@ -450,7 +450,7 @@ public partial class Wheelspedia : MonoBehaviour
         // Selected item's local y over the content height; title buttons sit below the content's
         // top pivot, so y is negative and 1 + itemPos maps to a normalized scroll value. Example:
         // y = -300 on a 1200-high content gives itemPos -0.25 and fixedPos 0.75.
-        float itemPos = (float)selected.localPosition.y / titleContentRectTransform.rect.height;
+        float itemPos = selected.localPosition.y / titleContentRectTransform.rect.height;
         // Rounding to two decimals keeps the target steady between frames, so the lerp settles
         // instead of chasing tiny changes.
         float fixedPos = Mathf.Round((1 + itemPos)* 100)/100;
@@ -569,7 +569,7 @@ public partial class Wheelspedia : MonoBehaviour
         // Entries with no title in the current language show no popup.
         if (Database[index].definitions[currentLanguageIndex].title != "")
             {
-            // Mended: includeInactive, as the popup is hidden here (the lookups gave null).
+            // includeInactive, as the popup is hidden here.
             if (TextManager.GetInstance().needSpecialFont())
                 {
                 popupText.GetComponentInChildren<ChangeFont>(true).ChangeFontToArial();

@@ -37,7 +37,7 @@ public class WikiLoader : MonoBehaviour {
 		// Cleared only in returnWikiInfo. Callers check IsBusy because the shared loader holds one
 		// request at a time.
 		isBusy = true;
-		if (!_loader) _loader = GetComponent<GetURL>() as GetURL;
+		if (!_loader) _loader = GetComponent<GetURL>();
 		wikiInfoDelegate = infoDelegate;
 		currentLocale = locale;
 		_paragraphCount = paragraphCount;

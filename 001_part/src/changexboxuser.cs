@@ -49,17 +49,16 @@ public class changexboxuser : MonoBehaviour {
 	
 	// Update is called once per frame
 	public virtual void  Update (){
-        ChangeUserStatus tmpStatus = m_startStatus;
     }
 
     //Loading
     public virtual void  LoadingResults (){
         OnScreenLog.Add("Loading results: mode -> " + linkToSaveManager.saveMode);
-        // Only save mode 2 opens the main menu; every other mode just logs and the title screen
+        // Only save mode LOAD opens the main menu; every other mode just logs and the title screen
         // stays up.
         switch (linkToSaveManager.saveMode)
         {
-            case 2:
+            case SaveMode.LOAD:
                 Application.LoadLevel("MAINMENU");
                 break;
             default:

@@ -13,8 +13,8 @@ public class example : MonoBehaviour {
 
 	private void Start() {
 		// Expects a scene object named "LanleLiaManager" carrying a SaveManager.
-		LanleLia.Save.SaveManager _assetBundles = (LanleLia.Save.SaveManager)GameObject.Find("LanleLiaManager").GetComponent(typeof(LanleLia.Save.SaveManager));
-		_assetBundles.Load();
+		LanleLia.Save.SaveManager saveManager = (LanleLia.Save.SaveManager)GameObject.Find("LanleLiaManager").GetComponent(typeof(LanleLia.Save.SaveManager));
+		saveManager.Load();
 	}
 
 	private void OnGUI() {

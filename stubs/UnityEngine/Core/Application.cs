@@ -34,7 +34,6 @@ namespace UnityEngine
     {
         public static string deviceUniqueIdentifier { get; } =
             Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
-        public static string graphicsDeviceVendor => "Stand-in";
         // Host-side: false acts as a device without image effects.
         public static bool supportsImageEffects { get; set; } = true;
         static SystemInfo() { Host.OnReset(() => supportsImageEffects = true); }
