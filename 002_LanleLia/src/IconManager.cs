@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class IconManager : MonoBehaviour
 {
-    int icon;
+    int iconIndex;
     int i;
     public string[] name_icons;
     public Sprite[] xboxIcons;
@@ -10,19 +10,19 @@ public class IconManager : MonoBehaviour
     public Sprite GetIcon(string name_icon)
     {
         IndexOf(name_icon);
-        return icon >= 0 ? xboxIcons[icon] : null;
+        return iconIndex >= 0 ? xboxIcons[iconIndex] : null;
     }
 
     void IndexOf(string name_icon)
     {
-        icon = -1;
+        iconIndex = -1;
         i = 0;
         // If several names match, the last one is used.
         while (i < name_icons.Length)
         {
             if (name_icons[i].Equals(name_icon))
             {
-                icon = i;
+                iconIndex = i;
             }
             i++;
         }
@@ -30,8 +30,8 @@ public class IconManager : MonoBehaviour
         // keep those two buttons first.
         if(GetComponent<LanleLia.Controller.ControllerManager>().useJapanStyleControl)
         {
-            if(icon == 0)    icon = 1;
-            else if(icon == 1) icon = 0;
+            if(iconIndex == 0)    iconIndex = 1;
+            else if(iconIndex == 1) iconIndex = 0;
         }
     }
 }

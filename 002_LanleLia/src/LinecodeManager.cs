@@ -48,15 +48,15 @@ public class LinecodeManager : MonoBehaviour
 	/// </summary>
 	public bool SetCurrentScene(string sceneCode)
 	{
-		Dictionary<string, LinecodeManager.LineEntry> value;
-		bool flag = this.m_aLinecodesByScene.TryGetValue(sceneCode, out value);
-		if (flag)
+		Dictionary<string, LinecodeManager.LineEntry> sceneLines;
+		bool found = this.m_aLinecodesByScene.TryGetValue(sceneCode, out sceneLines);
+		if (found)
 		{
 			this.m_sCurrentScene = sceneCode;
-			this.m_aCurrentLinecodes = value;
+			this.m_aCurrentLinecodes = sceneLines;
 		}
 		this.currentLanguage = LanleLia.Text.TextManager.GetInstance().currLang;
-		return flag;
+		return found;
 	}
 
 	public void UpdateLanguage()
@@ -152,12 +152,12 @@ public class LinecodeManager : MonoBehaviour
 	/// </summary>
 	public string GetLinecodeThatSetsTopicByCharacter(string sCharacter, string sTopic)
 	{
-		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
-		this.GetLineEntriesByCharacter(sCharacter, "", out list);
-		if (list.Count > 0)
+		List<LinecodeManager.LineEntry> candidates = new List<LinecodeManager.LineEntry>();
+		this.GetLineEntriesByCharacter(sCharacter, "", out candidates);
+		if (candidates.Count > 0)
 		{
-			list.Shuffle<LinecodeManager.LineEntry>();
-			foreach (LinecodeManager.LineEntry LineEntry in list)
+			candidates.Shuffle<LinecodeManager.LineEntry>();
+			foreach (LinecodeManager.LineEntry LineEntry in candidates)
 			{
 				if (LineEntry.aSetTopicList != null && LineEntry.aSetTopicList.Count > 0)
 				{
@@ -176,12 +176,12 @@ public class LinecodeManager : MonoBehaviour
 
 	public string GetLinecodeThatSetsTopicNOTByCharacter(string sCharacter, string sTopic)
 	{
-		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
-		this.GetLineEntriesNOTByCharacter(sCharacter, "", out list);
-		if (list.Count > 0)
+		List<LinecodeManager.LineEntry> candidates = new List<LinecodeManager.LineEntry>();
+		this.GetLineEntriesNOTByCharacter(sCharacter, "", out candidates);
+		if (candidates.Count > 0)
 		{
-			list.Shuffle<LinecodeManager.LineEntry>();
-			foreach (LinecodeManager.LineEntry LineEntry in list)
+			candidates.Shuffle<LinecodeManager.LineEntry>();
+			foreach (LinecodeManager.LineEntry LineEntry in candidates)
 			{
 				if (LineEntry.aSetTopicList != null && LineEntry.aSetTopicList.Count > 0)
 				{
@@ -204,89 +204,89 @@ public class LinecodeManager : MonoBehaviour
 	/// </summary>
 	public string[] GetResponseLinecodes(string sCharacter, string sLimitConversationToTopic)
 	{
-		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
-		this.GetLineEntriesByCharacter(sCharacter, sLimitConversationToTopic, out list);
-		bool flag = true;
+		List<LinecodeManager.LineEntry> candidates = new List<LinecodeManager.LineEntry>();
+		this.GetLineEntriesByCharacter(sCharacter, sLimitConversationToTopic, out candidates);
+		bool topUpWithBuffer = true;
 		// Without a topic limit and with fewer than three candidates, the buffer-topic top-up is
 		// skipped so the answer may have under three entries.
 		if (sLimitConversationToTopic == null || sLimitConversationToTopic.Equals(""))
 		{
-			if (list.Count < 3)
+			if (candidates.Count < 3)
 			{
-				flag = false;
+				topUpWithBuffer = false;
 			}
 		}
-		string[] array = new string[3];
-		List<LinecodeManager.LineEntry> list2;
-		if (this.GetRandomizedPotentials(ref list, 3, out list2))
+		string[] responses = new string[3];
+		List<LinecodeManager.LineEntry> picked;
+		if (this.GetRandomizedPotentials(ref candidates, 3, out picked))
 		{
 			// Caps the top-up at five tries (4 down to -1). Without it a character with no buffer
 			// line would loop forever.
-			int num = 4;
-			while (list2.Count < 3 & flag)
+			int triesLeft = 4;
+			while (picked.Count < 3 & topUpWithBuffer)
 			{
-				string linecodeThatSetsTopicByCharacter = this.GetLinecodeThatSetsTopicByCharacter(sCharacter, m_sBufferTopic);
-				if (linecodeThatSetsTopicByCharacter != "")
+				string bufferLinecode = this.GetLinecodeThatSetsTopicByCharacter(sCharacter, m_sBufferTopic);
+				if (bufferLinecode != "")
 				{
 					LinecodeManager.LineEntry LineEntry;
-					this.GetLineEntryByLinecode(linecodeThatSetsTopicByCharacter, out LineEntry);
-					list2.Add(LineEntry);
+					this.GetLineEntryByLinecode(bufferLinecode, out LineEntry);
+					picked.Add(LineEntry);
 				}
-				num--;
-				if (num < 0)
+				triesLeft--;
+				if (triesLeft < 0)
 				{
 					Debug.LogError("buffer topic " + m_sBufferTopic + " not found for character " + sCharacter + " scene " + m_sCurrentScene);
 					break;
 				}
 			}
-			int num2 = 0;
-			int num3 = -1;
-			foreach (LinecodeManager.LineEntry LineEntry2 in list2)
+			int slot = 0;
+			int silentSlot = -1;
+			foreach (LinecodeManager.LineEntry lineEntry in picked)
 			{
 				// Remembers the last silent or negative-priority entry so it can be moved to the
 				// middle slot.
-				if (this.IsSilence(LineEntry2) || LineEntry2.priority < 0)
+				if (this.IsSilence(lineEntry) || lineEntry.priority < 0)
 				{
-					num3 = num2;
+					silentSlot = slot;
 				}
-				array[num2] = LineEntry2.sLinecode;
-				num2++;
+				responses[slot] = lineEntry.sLinecode;
+				slot++;
 			}
 			// Example: slots {A, B, S} with S silent gives {A, S, B}.
-			if (num3 > -1 && num3 != 1)
+			if (silentSlot > -1 && silentSlot != 1)
 			{
-				string text = array[1];
-				array[1] = array[num3];
-				array[num3] = text;
+				string held = responses[1];
+				responses[1] = responses[silentSlot];
+				responses[silentSlot] = held;
 			}
 		}
-		return array;
+		return responses;
 	}
 
 	public string GetCommentLinecode(string sCharacter, string sLimitConversationToTopic)
 	{
-		List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
-		this.GetLineEntriesNOTByCharacter(sCharacter, sLimitConversationToTopic, out list);
-		List<LinecodeManager.LineEntry> list2;
-		// GetRandomizedPotentials returns at least one entry whenever the list is non-empty, so
-		// the buffer fallback below never runs and list2[0] is set.
-		if (list.Count > 0 && this.GetRandomizedPotentials(ref list, 1, out list2))
+		List<LinecodeManager.LineEntry> candidates = new List<LinecodeManager.LineEntry>();
+		this.GetLineEntriesNOTByCharacter(sCharacter, sLimitConversationToTopic, out candidates);
+		List<LinecodeManager.LineEntry> picked;
+		// GetRandomizedPotentials returns at least one entry whenever the candidates is non-empty, so
+		// the buffer fallback below never runs and picked[0] is set.
+		if (candidates.Count > 0 && this.GetRandomizedPotentials(ref candidates, 1, out picked))
 		{
-			if (list2.Count < 1)
+			if (picked.Count < 1)
 			{
-				string linecodeThatSetsTopicNOTByCharacter = this.GetLinecodeThatSetsTopicNOTByCharacter(sCharacter, m_sBufferTopic);
-				if (linecodeThatSetsTopicNOTByCharacter != "")
+				string bufferLinecode = this.GetLinecodeThatSetsTopicNOTByCharacter(sCharacter, m_sBufferTopic);
+				if (bufferLinecode != "")
 				{
 					LinecodeManager.LineEntry LineEntry;
-					this.GetLineEntryByLinecode(linecodeThatSetsTopicNOTByCharacter, out LineEntry);
-					list2.Add(LineEntry);
+					this.GetLineEntryByLinecode(bufferLinecode, out LineEntry);
+					picked.Add(LineEntry);
 				}
 			}
 			// Topics are set before the line is marked played, and the line is only marked when it
 			// has antirequisites.
-			this.SetTopicsForEntry(list2[0]);
-			this.SetLinePlayed(list2[0]);
-			return list2[0].sLinecode;
+			this.SetTopicsForEntry(picked[0]);
+			this.SetLinePlayed(picked[0]);
+			return picked[0].sLinecode;
 		}
 		return "";
 	}
@@ -446,47 +446,47 @@ public class LinecodeManager : MonoBehaviour
 		aOut = new List<LinecodeManager.LineEntry>();
 		if (aPrioritizedList.Count > 0)
 		{
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
-			List<LinecodeManager.LineEntry> list = new List<LinecodeManager.LineEntry>();
+			int index = 0;
+			int runEnd = 0;
+			int taken = 0;
+			List<LinecodeManager.LineEntry> equalRun = new List<LinecodeManager.LineEntry>();
 			// Returns at most itemsNeeded entries. Returns false only for an empty input.
-			while (num3 < itemsNeeded && num < aPrioritizedList.Count)
+			while (taken < itemsNeeded && index < aPrioritizedList.Count)
 			{
-				num2 = num + 1;
+				runEnd = index + 1;
 				// A unique priority is taken as is. Only a run of equal priorities is gathered and
 				// shuffled.
-				if (num2 < aPrioritizedList.Count && aPrioritizedList[num].priority < aPrioritizedList[num2].priority)
+				if (runEnd < aPrioritizedList.Count && aPrioritizedList[index].priority < aPrioritizedList[runEnd].priority)
 				{
-					aOut.Add(aPrioritizedList[num]);
-					num3++;
+					aOut.Add(aPrioritizedList[index]);
+					taken++;
 				}
 				else
 				{
-					list.Clear();
-					list.Add(aPrioritizedList[num]);
-					while (num2 < aPrioritizedList.Count && aPrioritizedList[num].priority == aPrioritizedList[num2].priority)
+					equalRun.Clear();
+					equalRun.Add(aPrioritizedList[index]);
+					while (runEnd < aPrioritizedList.Count && aPrioritizedList[index].priority == aPrioritizedList[runEnd].priority)
 					{
-						list.Add(aPrioritizedList[num2]);
-						num2++;
+						equalRun.Add(aPrioritizedList[runEnd]);
+						runEnd++;
 					}
 					// Jumps to the last entry of the equal-priority run, so the increment below
 					// moves past the whole run.
-					num = num2 - 1;
-					list.Shuffle<LinecodeManager.LineEntry>();
-					foreach (LinecodeManager.LineEntry LineEntry in list)
+					index = runEnd - 1;
+					equalRun.Shuffle<LinecodeManager.LineEntry>();
+					foreach (LinecodeManager.LineEntry LineEntry in equalRun)
 					{
 						aOut.Add(LineEntry);
-						num3++;
+						taken++;
 						// Stops once itemsNeeded entries are gathered, even partway through a
 						// shuffled run.
-						if (num3 > itemsNeeded - 1)
+						if (taken > itemsNeeded - 1)
 						{
 							break;
 						}
 					}
 				}
-				num++;
+				index++;
 			}
 			return true;
 		}
@@ -592,9 +592,9 @@ public class LinecodeManager : MonoBehaviour
 		{
 			if (rLineEntry.aPrereqList != null)
 			{
-				foreach (KeyValuePair<string, bool> keyValuePair in rLineEntry.aPrereqList)
+				foreach (KeyValuePair<string, bool> prereq in rLineEntry.aPrereqList)
 				{
-					if (!this.m_gTopicManager.GetTopicValue(keyValuePair.Key, false).Equals(keyValuePair.Value))
+					if (!this.m_gTopicManager.GetTopicValue(prereq.Key, false).Equals(prereq.Value))
 					{
 						return false;
 					}
@@ -602,9 +602,9 @@ public class LinecodeManager : MonoBehaviour
 			}
 			if (rLineEntry.aAntireqList != null)
 			{
-				foreach (KeyValuePair<string, bool> keyValuePair2 in rLineEntry.aAntireqList)
+				foreach (KeyValuePair<string, bool> antireq in rLineEntry.aAntireqList)
 				{
-					if (this.m_gTopicManager.GetTopicValue(keyValuePair2.Key, false).Equals(keyValuePair2.Value))
+					if (this.m_gTopicManager.GetTopicValue(antireq.Key, false).Equals(antireq.Value))
 					{
 						return false;
 					}
@@ -619,49 +619,48 @@ public class LinecodeManager : MonoBehaviour
 	{
 		// Scenes are read as keys "S0", "S1", ... and stop at the first missing index. A gap hides
 		// all later scenes.
-		JSONNode jsonnode = JSON.Parse(this.m_sJSONContent);
-		string str = "S";
-		int num = 0;
-		string text = "S0";
-		while (jsonnode[text] != null)
+		JSONNode root = JSON.Parse(this.m_sJSONContent);
+		int sceneIndex = 0;
+		string sceneKey = "S0";
+		while (root[sceneKey] != null)
 		{
-			Dictionary<string, LinecodeManager.LineEntry> dictionary = new Dictionary<string, LinecodeManager.LineEntry>();
-			for (int i = 0; i < jsonnode[text].Count; i++)
+			Dictionary<string, LinecodeManager.LineEntry> sceneLines = new Dictionary<string, LinecodeManager.LineEntry>();
+			for (int i = 0; i < root[sceneKey].Count; i++)
 			{
 				LinecodeManager.LineEntry LineEntry = new LinecodeManager.LineEntry();
-				LineEntry.sLinecode = (string)jsonnode[text][i]["linecode"];
-				string text2 = (string)jsonnode[text][i]["linechris"];
-				if (text2 != null)
+				LineEntry.sLinecode = (string)root[sceneKey][i]["linecode"];
+				string lineChris = (string)root[sceneKey][i]["linechris"];
+				if (lineChris != null)
 				{
-					LineEntry.sLineEnglishChris = text2;
+					LineEntry.sLineEnglishChris = lineChris;
 				}
-				LineEntry.sLineEnglishOld = (string)jsonnode[text][i]["line"];
-				string text3 = (string)jsonnode[text][i]["lineitalian"];
-				if (text3 != null)
+				LineEntry.sLineEnglishOld = (string)root[sceneKey][i]["line"];
+				string lineItalian = (string)root[sceneKey][i]["lineitalian"];
+				if (lineItalian != null)
 				{
-					LineEntry.sLineItalian = text3;
+					LineEntry.sLineItalian = lineItalian;
 				}
-				string text4 = (string)jsonnode[text][i]["linefrench"];
-				if (text4 != null)
+				string lineFrench = (string)root[sceneKey][i]["linefrench"];
+				if (lineFrench != null)
 				{
-					LineEntry.sLineFrench = text4;
+					LineEntry.sLineFrench = lineFrench;
 				}
-				string text5 = (string)jsonnode[text][i]["linespanish"];
-				if (text5 != null)
+				string lineSpanish = (string)root[sceneKey][i]["linespanish"];
+				if (lineSpanish != null)
 				{
-					LineEntry.sLineSpanish = text5;
+					LineEntry.sLineSpanish = lineSpanish;
 				}
-				string text6 = (string)jsonnode[text][i]["linegerman"];
-				if (text6 != null)
+				string lineGerman = (string)root[sceneKey][i]["linegerman"];
+				if (lineGerman != null)
 				{
-					LineEntry.sLineGerman = text6;
+					LineEntry.sLineGerman = lineGerman;
 				}
-				string text7 = (string)jsonnode[text][i]["linerussian"];
-				if (text7 != null)
+				string lineRussian = (string)root[sceneKey][i]["linerussian"];
+				if (lineRussian != null)
 				{
-					LineEntry.sLineRussian = text7;
+					LineEntry.sLineRussian = lineRussian;
 				}
-				LineEntry.sCharacter = (string)jsonnode[text][i]["character"];
+				LineEntry.sCharacter = (string)root[sceneKey][i]["character"];
 				if (LineEntry.sCharacter == null)
 				{
 					Debug.LogError("Character is null for linecode " + LineEntry.sLinecode);
@@ -672,17 +671,17 @@ public class LinecodeManager : MonoBehaviour
 					// The parsed value is discarded.
 					Convert.ToInt32(Enum.Parse(typeof(LinecodeManager.CHARACTERS), LineEntry.sCharacter));
 				}
-				LineEntry.sExpression = (string)jsonnode[text][i]["expression"];
-				LineEntry.priority = jsonnode[text][i]["priority"].AsInt;
+				LineEntry.sExpression = (string)root[sceneKey][i]["expression"];
+				LineEntry.priority = root[sceneKey][i]["priority"].AsInt;
 				LineEntry.bPlayedAlready = false;
 				// Lists are split on runs of non-word characters, so "a, b;c" gives keys a, b and
 				// c. A leading separator gives an empty key.
 				string pattern = "\\W+";
-				if (jsonnode[text][i]["prerequisites"] != null && !jsonnode[text][i]["prerequisites"].Equals(""))
+				if (root[sceneKey][i]["prerequisites"] != null && !root[sceneKey][i]["prerequisites"].Equals(""))
 				{
-					string[] array = Regex.Split((string)jsonnode[text][i]["prerequisites"], pattern);
+					string[] keys = Regex.Split((string)root[sceneKey][i]["prerequisites"], pattern);
 					LineEntry.aPrereqList = new Dictionary<string, bool>();
-					foreach (string key in array)
+					foreach (string key in keys)
 					{
 						try
 						{
@@ -696,50 +695,50 @@ public class LinecodeManager : MonoBehaviour
 						}
 					}
 				}
-				if (jsonnode[text][i]["antirequisites"] != null && !jsonnode[text][i]["antirequisites"].Equals(""))
+				if (root[sceneKey][i]["antirequisites"] != null && !root[sceneKey][i]["antirequisites"].Equals(""))
 				{
-					string[] array = Regex.Split((string)jsonnode[text][i]["antirequisites"], pattern);
+					string[] keys = Regex.Split((string)root[sceneKey][i]["antirequisites"], pattern);
 					LineEntry.aAntireqList = new Dictionary<string, bool>();
-					if (array.Length != 0)
+					if (keys.Length != 0)
 					{
 						// The first antirequisite listed is the one taken as the
 						// conversation-ending topic.
-						LineEntry.sConversationEndingAntirequisite = array[0];
+						LineEntry.sConversationEndingAntirequisite = keys[0];
 					}
-					foreach (string key2 in array)
+					foreach (string key in keys)
 					{
 						try
 						{
-							LineEntry.aAntireqList.Add(key2, true);
+							LineEntry.aAntireqList.Add(key, true);
 						}
 						catch (ArgumentException)
 						{
-							Debug.LogError("An antirequisite with Key = " + key2 + " already exists.");
+							Debug.LogError("An antirequisite with Key = " + key + " already exists.");
 						}
 					}
 				}
-				if (jsonnode[text][i]["topics"] != null && !jsonnode[text][i]["topics"].Equals(""))
+				if (root[sceneKey][i]["topics"] != null && !root[sceneKey][i]["topics"].Equals(""))
 				{
-					string[] array = Regex.Split((string)jsonnode[text][i]["topics"], pattern);
+					string[] keys = Regex.Split((string)root[sceneKey][i]["topics"], pattern);
 					LineEntry.aSetTopicList = new Dictionary<string, bool>();
-					foreach (string key3 in array)
+					foreach (string key in keys)
 					{
 						try
 						{
-							LineEntry.aSetTopicList.Add(key3, true);
+							LineEntry.aSetTopicList.Add(key, true);
 						}
 						catch (ArgumentException)
 						{
-							Debug.LogError("An topic with Key = " + key3 + " already exists.");
+							Debug.LogError("An topic with Key = " + key + " already exists.");
 						}
 					}
 				}
 				// A repeated linecode within one scene throws here and stops loading.
-				dictionary.Add(LineEntry.sLinecode, LineEntry);
+				sceneLines.Add(LineEntry.sLinecode, LineEntry);
 			}
-			this.m_aLinecodesByScene.Add(text, dictionary);
-			num++;
-			text = str + num.ToString();
+			this.m_aLinecodesByScene.Add(sceneKey, sceneLines);
+			sceneIndex++;
+			sceneKey = "S" + sceneIndex.ToString();
 		}
 		// Starts on scene S1, not S0. If S1 is absent, the current scene stays unset and the
 		// current lines stay empty.
@@ -752,51 +751,51 @@ public class LinecodeManager : MonoBehaviour
 	/// </summary>
 	private void SetConversationEndingsComplex(ref Dictionary<string, LinecodeManager.LineEntry> aLinecodes)
 	{
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		Dictionary<string, int> antireqCounts = new Dictionary<string, int>();
 		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair in aLinecodes)
 		{
 			LinecodeManager.LineEntry LineEntry = keyValuePair.Value;
 			if (LineEntry.aAntireqList != null)
 			{
-				foreach (KeyValuePair<string, bool> keyValuePair2 in LineEntry.aAntireqList)
+				foreach (KeyValuePair<string, bool> antireq in LineEntry.aAntireqList)
 				{
-					string key = keyValuePair2.Key;
-					int num = 0;
-					if (dictionary.TryGetValue(key, out num))
+					string key = antireq.Key;
+					int count = 0;
+					if (antireqCounts.TryGetValue(key, out count))
 					{
-						dictionary[key] = num + 1;
+						antireqCounts[key] = count + 1;
 					}
 					else
 					{
-						dictionary.Add(key, 1);
+						antireqCounts.Add(key, 1);
 					}
 				}
 			}
 		}
-		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair3 in aLinecodes)
+		foreach (KeyValuePair<string, LinecodeManager.LineEntry> keyValuePair in aLinecodes)
 		{
-			LinecodeManager.LineEntry LineEntry2 = keyValuePair3.Value;
-			if (LineEntry2.aAntireqList != null)
+			LinecodeManager.LineEntry lineEntry = keyValuePair.Value;
+			if (lineEntry.aAntireqList != null)
 			{
-				int num3 = 0;
+				int bestCount = 0;
 				string sConversationEndingAntirequisite = null;
-				foreach (KeyValuePair<string, bool> keyValuePair4 in LineEntry2.aAntireqList)
+				foreach (KeyValuePair<string, bool> antireq in lineEntry.aAntireqList)
 				{
-					int num4 = 0;
-					if (dictionary.TryGetValue(keyValuePair4.Key, out num4))
+					int count = 0;
+					if (antireqCounts.TryGetValue(antireq.Key, out count))
 					{
-						if (num3 < num4)
+						if (bestCount < count)
 						{
-							num3 = num4;
-							sConversationEndingAntirequisite = keyValuePair4.Key;
+							bestCount = count;
+							sConversationEndingAntirequisite = antireq.Key;
 						}
 					}
 					else
 					{
-						Debug.Log("ERROR: could not find antireq count for " + keyValuePair4.Key);
+						Debug.Log("ERROR: could not find antireq count for " + antireq.Key);
 					}
 				}
-				LineEntry2.sConversationEndingAntirequisite = sConversationEndingAntirequisite;
+				lineEntry.sConversationEndingAntirequisite = sConversationEndingAntirequisite;
 			}
 		}
 	}
